@@ -1,0 +1,15 @@
+namespace EverCrawl
+{
+    /// <summary>
+    /// Progression content that can be unlocked and relocked, identified by type and relative ID.
+    /// </summary>
+    public interface Unlockable
+    {
+        void unlock();
+        int getType();
+        string getuName();
+        string getDescription();
+        int getRelativeID();
+        void relock();
+    }
+}
