@@ -2,18 +2,12 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using Microsoft.Xna.Framework;
 using Android.Gms.Ads;
 using Android.Gms.Ads.Rewarded;
 using Android.Gms.Ads.Interstitial;
-using Com.Android.Vending.Billing;
-using Android.Preferences;
-using Android.Provider;
 using Xamarin.Essentials;
-using Android.Graphics;
 
 namespace EverCrawl
 {

@@ -4,11 +4,8 @@ using Android.Gms.Ads;
 using Android.Gms.Ads.Rewarded;
 using System;
 using Android.OS;
-using Android.Runtime;
-using Android.Util;
 using Android;
 using Android.Gms.Ads.Interstitial;
-using Java.IO;
 
 namespace EverCrawl {
     /// <summary>

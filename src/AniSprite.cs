@@ -43,6 +43,11 @@ namespace EverCrawl
             loopDelayCountDown = 0;
         }
 
+        public void UpdateFrame(float elapsed)
+        {
+            UpdateFrame(elapsed, loop);
+        }
+
         public void UpdateFrame(float elapsed, bool loop)
         {
             // Uses the stored rate. Before any rate is set it is 0, so TimePerFrame becomes

@@ -106,6 +106,15 @@ namespace EverCrawl
             parent.removeEntity(this);
         }
 
+        public Vector2 getPos()
+        {
+            return pos;
+        }
+
+        public void jump()
+        {
+        }
+
         public void setTile(Tile t)
         {
             parent = t;

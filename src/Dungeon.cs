@@ -975,6 +975,11 @@ namespace EverCrawl
             return player;
         }
 
+        public int getDepth()
+        {
+            return biome;
+        }
+
         public Tile getPlayerTile()
         {
             return player.getCurrentTile();

@@ -76,6 +76,15 @@ namespace EverCrawl
             return false;
         }
 
+        public void trash()
+        {
+            parent.removeEntity(this);
+        }
+
+        public void jump()
+        {
+        }
+
         public void setTile(Tile t)
         {
             parent = t;

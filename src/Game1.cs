@@ -14,6 +14,8 @@ namespace EverCrawl
     /// </summary>
     public class Game1 : Game
     {
+        public const int tileSize = 32;
+
         private GraphicsDeviceManager _graphics;
         private SpriteBatch _spriteBatch;
 

@@ -7,6 +7,8 @@ namespace EverCrawl
 {
     public class Life
     {
+        public const int CONFUSED = 3;
+
         int max;
         List<HP> healthPoints;
 

@@ -143,6 +143,20 @@ namespace EverCrawl
             triggered = false;
         }
 
+        public Vector2 getPos()
+        {
+            return pos;
+        }
+
+        public void trash()
+        {
+            parent.removeEntity(this);
+        }
+
+        public void jump()
+        {
+        }
+
         public void setTile(Tile t)
         {
             parent = t;

@@ -11,6 +11,14 @@ namespace EverCrawl
     /// </summary>
     public class PlayerClasses
     {
+        public const int FIGHTER = 0;
+        public const int ARCHER = 1;
+        public const int CLERIC = 2;
+        public const int LANCER = 3;
+        public const int THIEF = 4;
+        public const int KNIGHT = 5;
+        public const int HEALER = 6;
+
         /// <summary>
         /// The key into classes, not PlayerClass.ID; the two differ for keys 4, 5 and 6.
         /// </summary>

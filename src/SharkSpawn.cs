@@ -245,6 +245,23 @@ namespace EverCrawl
             }
         }
 
+        public Vector2 getPos()
+        {
+            return parent.getPos();
+        }
+
+        public void trash()
+        {
+            foreach (KeyValuePair<int, Tile> spawn in spawnTiles)
+            {
+                spawn.Value.removeEntity(this);
+            }
+        }
+
+        public void jump()
+        {
+        }
+
         public void setTile(Tile t)
         {
             parent = t;

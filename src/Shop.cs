@@ -329,6 +329,20 @@ namespace EverCrawl
             pl = null;
         }
 
+        public Vector2 getPos()
+        {
+            return pos;
+        }
+
+        public void trash()
+        {
+            parent.removeEntity(this);
+        }
+
+        public void jump()
+        {
+        }
+
         public void setTile(Tile t)
         {
             parent = t;

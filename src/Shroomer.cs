@@ -210,7 +210,7 @@ namespace EverCrawl
                 {
                     if (dodge > 0 && waiting == 0)
                     {
-                        if (dir == 1)
+                        if (this.dir == 1)
                         {
                             drawPos = new Vector2(currentTile.getPos().X - 8 + 8, currentTile.getPos().Y - 24);
                         }

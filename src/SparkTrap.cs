@@ -96,6 +96,20 @@ namespace EverCrawl
             return false;
         }
 
+        public Vector2 getPos()
+        {
+            return pos;
+        }
+
+        public void trash()
+        {
+            parent.removeEntity(this);
+        }
+
+        public void jump()
+        {
+        }
+
         public void setTile(Tile t)
         {
             parent = t;
