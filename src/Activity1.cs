@@ -40,7 +40,7 @@ namespace EverCrawl
             _game = new Game1();
             // The view comes from the game's service container, so Game1 must be constructed
             // before this lookup.
-            _view = _game.Services.GetService(typeof(View)) as View;
+            _view = _game.Services.GetService(typeof(View)) as View ?? new View(this);
             Xamarin.Essentials.Platform.Init(this, bundle);
 
             // The cutout mode property exists only from API level 28.

@@ -283,14 +283,14 @@ namespace EverCrawl
                     }
                 }
                 //---- START OF GALVIVIK ----//
-                else if (utils.gamestate == "GALVIVIK_START")
+                else if (utils.gamestate == "RWTW_START")
                 {
                     // The flag ensures the intro sound plays once, not every frame, while the
                     // state is held.
                     if (!rwtwsnd)
                     {
                         rwtwsnd = true;
-                        utils.snd.playSnd("galvivik");
+                        utils.snd.playSnd("rwtw");
                     }
                     // This uses total game time, not time spent in this state, so it only works as
                     // a two-second intro when this state is reached right at startup.
@@ -301,7 +301,7 @@ namespace EverCrawl
                     }
                 }
                 //---- GALVIVIK GAME-MODE ----//
-                else if (utils.gamestate == "GALVIVIK")
+                else if (utils.gamestate == "RWTW")
                 {
                     if (utils.input.checkInput("ANYWHERE"))
                     {
@@ -429,7 +429,7 @@ namespace EverCrawl
                 _spriteBatch.Draw(splash, Vector2.Zero, null, Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.9f);
             }
             //---- GALVIVIK ----//
-            else if (utils.gamestate == "GALVIVIK_START" || utils.gamestate == "GALVIVIK")
+            else if (utils.gamestate == "RWTW_START" || utils.gamestate == "RWTW")
             {
                 _spriteBatch.Draw(galvivik, Vector2.Zero, null, Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.9f);
             }
