@@ -467,9 +467,10 @@ namespace EverCrawl
                             {
                                 loopStage = "WAITING";
                             }
-                            // This assignment always runs, so the dead-player WAITING branch above
-                            // has no lasting effect.
-                            loopStage = "SAMETILE_1";
+                            else
+                            {
+                                loopStage = "SAMETILE_1";
+                            }
                         }
                     }
                     else
