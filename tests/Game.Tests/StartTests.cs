@@ -1,0 +1,75 @@
+using System;
+using Stopwatch = System.Diagnostics.Stopwatch;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Android.App;
+using EverCrawl;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class StartTests
+    {
+        // The X server's test extension: real pointer and key events, as a person at the screen
+        // makes them.
+        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] static extern int XFlush(IntPtr display);
+        [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
+        [DllImport("libX11.so.6")] static extern byte XKeysymToKeycode(IntPtr display, IntPtr keysym);
+        [DllImport("libXtst.so.6")] static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, ulong delay);
+        [DllImport("libXtst.so.6")] static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool press, ulong delay);
+        [DllImport("libXtst.so.6")] static extern int XTestFakeKeyEvent(IntPtr display, uint keycode, bool press, ulong delay);
+
+        static bool waitFor(Func<bool> condition, int seconds = 30)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition() && clock.Elapsed.TotalSeconds < seconds)
+                Thread.Sleep(20);
+            return condition();
+        }
+
+        static Game1 gameOf(Android.App.Activity activity)
+        {
+            return (Game1)typeof(Activity1).GetField("_game", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(activity);
+        }
+
+        static void press(IntPtr display, Action<bool> input)
+        {
+            input(true);
+            XFlush(display);
+            Thread.Sleep(150);
+            input(false);
+            XFlush(display);
+        }
+
+        [Fact]
+        public void HostLaunchesTheGameFromSplashToMainMenu()
+        {
+            Session.deleteSave();
+            Android.App.Activity activity = null;
+            // The game runs on the host's thread, as on the phone, and is disposed there.
+            var host = new Thread(() =>
+            {
+                Session.gameThread();
+                activity = Host.Launch();
+                gameOf(activity).Dispose();
+            });
+            host.Start();
+            Assert.True(waitFor(() => Microsoft.Xna.Framework.Game.Activity is Activity1 launched && gameOf(launched) != null));
+            Game1 game = gameOf(Microsoft.Xna.Framework.Game.Activity);
+
+            Assert.True(waitFor(() => game.utils.gamestate == "MAIN"));
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            XTestFakeMotionEvent(display, -1, (int)game.utils.deviceDimensions.X / 2, (int)game.utils.deviceDimensions.Y / 2, 0);
+            press(display, down => XTestFakeButtonEvent(display, 1, down, 0));
+            Assert.True(waitFor(() => game.utils.gamestate == "MAIN_MENU"));
+
+            uint escape = XKeysymToKeycode(display, (IntPtr)0xff1b);
+            press(display, down => XTestFakeKeyEvent(display, escape, down, 0));
+            XCloseDisplay(display);
+            Assert.True(host.Join(TimeSpan.FromSeconds(30)));
+            Assert.IsType<Activity1>(activity);
+        }
+    }
+}
