@@ -91,9 +91,11 @@ namespace EverCrawl
                 isoStream = isoStore.OpenFile("save.xml", FileMode.Open);
                 if (isoStream != null)
                 {
-                    // Read the data
-                    saveData data = (saveData)serializer.Deserialize(isoStream);
-                    isoStream.Dispose();
+                    // Read the data; the file is closed even when it is malformed, so later saves
+                    // can still open it.
+                    saveData data;
+                    using (isoStream)
+                        data = (saveData)serializer.Deserialize(isoStream);
 
                     // Retrieve save settings for game
                     game.utils.snd.muteBGM(data.bgm);

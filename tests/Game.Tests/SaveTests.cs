@@ -18,16 +18,50 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MalformedSaveLeavesSettingsAsTheyWere()
+        public void AFreshGameLoadsWhatAnEarlierOneSaved()
+        {
+            using (var s = new Session())
+            {
+                s.game.profileGold = 321;
+                s.utils.progressManager.setProgress(900);
+                s.utils.paletteManager.setPalette(2);
+                s.utils.playerClasses.classes[1].bought = true;
+                s.utils.playerClasses.classes[1].star = 2;
+                s.utils.itemClasses.classes[7].star = 3;
+                s.utils.gameBeat = true;
+                s.utils.shake = false;
+                Assert.True(s.utils.storage.save());
+            }
+            using (var s = new Session(freshSave: false))
+            {
+                Assert.Equal(321, s.game.profileGold);
+                Assert.Equal(900, s.utils.progressManager.progress);
+                Assert.Equal(7, s.utils.progressManager.nextLevel);
+                Assert.Equal(2, s.utils.paletteManager.getActive());
+                PlayerClasses.PlayerClass archer = s.utils.playerClasses.classes[1];
+                Assert.False(archer.locked);
+                Assert.True(archer.bought);
+                Assert.Equal(2, archer.star);
+                Assert.Equal(3, s.utils.itemClasses.classes[7].star);
+                Assert.True(s.utils.gameBeat);
+                Assert.False(s.utils.shake);
+            }
+        }
+
+        [Fact]
+        public void MalformedSaveLeavesSettingsAsTheyWereAndSavingStillWorks()
         {
             writeSave("<saveData><bgm>true</bgm><sfx>");
-            using (var game = new Game1())
+            using (var s = new Session(freshSave: false))
             {
-                game.utils.shake = false;
+                Assert.False(s.utils.snd.isMute());
+                s.utils.shake = false;
+                writeSave("<saveData><bgm>true</bgm><sfx>");
 
-                Assert.False(game.utils.storage.load());
-                Assert.False(game.utils.shake);
-                Assert.False(game.utils.snd.isMute());
+                Assert.False(s.utils.storage.load());
+                Assert.False(s.utils.shake);
+                Assert.False(s.utils.snd.isMute());
+                Assert.True(s.utils.storage.save());
             }
         }
     }
