@@ -19,6 +19,8 @@ namespace Game.Tests
         static readonly MethodInfo doDraw = typeof(Microsoft.Xna.Framework.Game).GetMethod("DoDraw", BindingFlags.NonPublic | BindingFlags.Instance);
         static readonly TimeSpan step = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
 
+        static readonly System.Collections.Generic.List<Game1> retired = new System.Collections.Generic.List<Game1>();
+
         public readonly Game1 game;
         TimeSpan total;
 
@@ -32,19 +34,15 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Readies MonoGame for one more game in this process, as a new process would be: this
-        /// thread becomes its game thread, as MonoGame's Android view does when its game thread
-        /// starts (Threading.ResetThread, which the desktop build lacks), and the sound system,
-        /// which disposing the last game shut down but left marked initialised, starts again.
+        /// Makes this thread MonoGame's game thread, as MonoGame's Android view does when its game
+        /// thread starts (Threading.ResetThread, which the desktop build lacks): each test's game
+        /// lives on the thread that runs the test.
         /// </summary>
         public static void gameThread()
         {
-            Assembly monoGame = typeof(Microsoft.Xna.Framework.Game).Assembly;
-            monoGame.GetType("Microsoft.Xna.Framework.Threading")
+            typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
                 .GetField("_mainThreadId", BindingFlags.NonPublic | BindingFlags.Static)
                 .SetValue(null, Environment.CurrentManagedThreadId);
-            FieldInfo soundState = typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
-            soundState.SetValue(null, Enum.ToObject(soundState.FieldType, 0));
         }
 
         public static void deleteSave()
@@ -135,7 +133,17 @@ namespace Game.Tests
 
         public void Dispose()
         {
-            game.Dispose();
+            keep(game);
+        }
+
+        /// <summary>
+        /// Games are never disposed or finalised here, but kept until the process ends: disposing
+        /// one quits SDL, after which a later game's window can crash inside GLX, and finalising
+        /// one destroys its window from the finaliser's thread.
+        /// </summary>
+        public static void keep(Game1 game)
+        {
+            retired.Add(game);
         }
     }
 }

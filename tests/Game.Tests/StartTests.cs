@@ -48,15 +48,23 @@ namespace Game.Tests
         {
             Session.deleteSave();
             Android.App.Activity activity = null;
-            // The game runs on the host's thread, as on the phone, and is disposed there.
+            // The game runs on the host's thread, as on the phone.
+            Exception failure = null;
             var host = new Thread(() =>
             {
-                Session.gameThread();
-                activity = Host.Launch();
-                gameOf(activity).Dispose();
+                try
+                {
+                    Session.gameThread();
+                    activity = Host.Launch();
+                    Session.keep(gameOf(activity));
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
             });
             host.Start();
-            Assert.True(waitFor(() => Microsoft.Xna.Framework.Game.Activity is Activity1 launched && gameOf(launched) != null));
+            Assert.True(waitFor(() => failure != null || Microsoft.Xna.Framework.Game.Activity is Activity1 launched && gameOf(launched) != null), failure?.ToString());
             Game1 game = gameOf(Microsoft.Xna.Framework.Game.Activity);
 
             Assert.True(waitFor(() => game.utils.gamestate == "MAIN"));
