@@ -93,18 +93,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DeathTallyAddsExperienceAndARewardedAdRevivesThePlayer()
+        public void DeathTallyAddsExperienceUnlocksTheNextRewardAndARewardedAdRevives()
         {
             using (var s = new Session())
             {
                 s.startRun();
                 Player player = s.game.dungeon.getPlayer();
-                player.changeGold(20);
+                player.changeGold(120);
                 player.damage(99);
                 Assert.True(s.until(() => s.utils.gamestate == "DEAD"));
-                s.until(() => s.utils.progressManager.progress == 20, 3000);
-                Assert.Equal(20, s.utils.progressManager.progress);
-                Assert.True(s.until(() => s.game.profileGold == 20));
+                Assert.True(s.until(() => s.utils.progressManager.nextLevel == 2, 3000));
+                Assert.Equal(100, s.utils.progressManager.progress);
+                Assert.False(s.utils.paletteManager.palettes[5].locked);
+                s.tap(90, 160);
+                Assert.True(s.until(() => s.game.profileGold == 120));
+                Assert.Equal(120, s.utils.progressManager.progress);
 
                 s.tap(140, 273);
                 Assert.True(s.until(() => s.utils.gamestate == "GAME"));
