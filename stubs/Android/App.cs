@@ -88,9 +88,9 @@ namespace Android.Content.Res
 
 namespace Android.Content.PM
 {
-    public enum LaunchMode { Standard, SingleTop, SingleTask, SingleInstance }
+    public enum LaunchMode { SingleInstance = 3 }
 
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+    public enum ScreenOrientation { Portrait = 1 }
 
     [Flags]
     public enum ConfigChanges { Keyboard = 0x10, KeyboardHidden = 0x20, Orientation = 0x80, ScreenSize = 0x400 }

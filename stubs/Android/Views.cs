@@ -4,9 +4,9 @@ using Android.Content;
 
 namespace Android.Views
 {
-    public enum StatusBarVisibility { Visible = 0 }
+    public enum StatusBarVisibility { }
 
-    public enum LayoutInDisplayCutoutMode { Default = 0, ShortEdges = 1, Never = 2 }
+    public enum LayoutInDisplayCutoutMode { ShortEdges = 1 }
 
     public class View
     {

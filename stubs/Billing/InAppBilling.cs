@@ -9,9 +9,9 @@ using System.Threading.Tasks;
 
 namespace Plugin.InAppBilling
 {
-    public enum ItemType { InAppPurchase, Subscription }
+    public enum ItemType { InAppPurchase }
 
-    public enum PurchaseState { Purchased, Canceled, Refunded, Pending, PaymentPending, Unknown }
+    public enum PurchaseState { Purchased, Canceled, Refunded, Pending, PaymentPending }
 
     public enum PurchaseError
     {
@@ -37,24 +37,14 @@ namespace Plugin.InAppBilling
         public PurchaseError PurchaseError { get; }
     }
 
-    public interface IInAppBilling
-    {
-        Task<bool> ConnectAsync(bool enablePendingPurchases);
-        Task DisconnectAsync();
-        Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType);
-        Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType);
-        Task<bool> AcknowledgePurchaseAsync(string purchaseToken);
-        Task<bool> ConsumePurchaseAsync(string productId, string purchaseToken);
-    }
-
     public static class CrossInAppBilling
     {
         public static bool IsSupported => true;
 
-        public static IInAppBilling Current { get; } = new StandInStore();
+        public static StandInStore Current { get; } = new StandInStore();
     }
 
-    public class StandInStore : IInAppBilling
+    public class StandInStore
     {
         /// <summary>What the player owns: empty unless a test adds a purchase.</summary>
         public List<InAppBillingPurchase> Purchases { get; } = new List<InAppBillingPurchase>();

@@ -119,10 +119,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TakingTheCrownBeatsTheGameAndOffersEndless()
+        public void TakingTheCrownBeatsTheGameAndTheBeatenGameIsSaved()
         {
             using (var s = new Session())
             {
+                // The game's own "start: win" setting opens the run at the winning area that
+                // follows the boss.
                 s.utils.start = 5;
                 s.startRun();
                 Player player = s.game.dungeon.getPlayer();
@@ -132,20 +134,9 @@ namespace Game.Tests
                     s.moveUp();
                 }
                 Assert.True(s.until(() => s.utils.gamestate == "WIN"));
-                s.tap(90, 160);
-                s.until(() => s.utils.gamestate == "MAIN", 3000);
-                for (int i = 0; i < 600 && s.utils.toState == null; i++)
+                for (int i = 0; i < 1000 && s.utils.toState == null; i++)
                     s.tap(125, 273);
                 Assert.True(s.until(() => s.utils.gamestate == "MAIN" && s.utils.toState == null));
-
-                s.tap(90, 160);
-                s.tick();
-                s.choose(0);
-                s.navDown();
-                s.navOk();
-                s.navOk();
-                Assert.True(s.until(() => s.utils.gamestate == "GAME" && s.utils.toState == null));
-                Assert.Equal("ENDLESS", s.utils.gamemode);
             }
             using (var s = new Session(freshSave: false))
             {

@@ -7,7 +7,7 @@ namespace Game.Tests
 {
     public class StoreTests
     {
-        static StandInStore store => (StandInStore)CrossInAppBilling.Current;
+        static StandInStore store => CrossInAppBilling.Current;
 
         static InAppBillingPurchase removeAds(PurchaseState state)
         {
