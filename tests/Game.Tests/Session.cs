@@ -30,6 +30,8 @@ namespace Game.Tests
                 deleteSave();
             gameThread();
             game = new Game1();
+            // A fixed seed makes every test's dungeon the same on every run.
+            game.utils.rand = new Random(0);
             game.RunOneFrame();
         }
 
