@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO.IsolatedStorage;
 using System.Reflection;
 using Android.App;
@@ -18,8 +19,7 @@ namespace Game.Tests
         static readonly MethodInfo doUpdate = typeof(Microsoft.Xna.Framework.Game).GetMethod("DoUpdate", BindingFlags.NonPublic | BindingFlags.Instance);
         static readonly MethodInfo doDraw = typeof(Microsoft.Xna.Framework.Game).GetMethod("DoDraw", BindingFlags.NonPublic | BindingFlags.Instance);
         static readonly TimeSpan step = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
-
-        static readonly System.Collections.Generic.List<Game1> retired = new System.Collections.Generic.List<Game1>();
+        static readonly List<Game1> retired = new List<Game1>();
 
         public readonly Game1 game;
         TimeSpan total;
@@ -75,7 +75,7 @@ namespace Game.Tests
             return condition();
         }
 
-        public void touch(TouchLocationState state, float x, float y)
+        void touch(TouchLocationState state, float x, float y)
         {
             TouchScreen.Touch(state, new Vector2(x * utils.scale + utils.gameDrawOffsetX, y * utils.scale + utils.gameDrawOffsetY));
         }
