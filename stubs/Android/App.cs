@@ -32,13 +32,20 @@ namespace Android.App
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
 
+        bool shown;
+
         /// <summary>
         /// The game's view goes on screen here, and with it the touch screen: on this backend the
-        /// left mouse button, fed to MonoGame's TouchPanel.
+        /// left mouse button, fed to MonoGame's TouchPanel. From then on the activity resumes
+        /// (OnResume) each time the game's window is activated, as Android resumes it each time
+        /// it comes to the front.
         /// </summary>
         public void SetContentView(View view)
         {
-            TouchScreen.Attach();
+            if (shown)
+                return;
+            shown = true;
+            TouchScreen.Attach().Activated += (sender, args) => OnResume();
         }
 
         internal void Create(Bundle bundle) { OnCreate(bundle); }

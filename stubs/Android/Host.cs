@@ -1,7 +1,8 @@
 // Stand-in for Android starting the app: it creates the activity that the manifest marks as
 // the launcher ([Activity(MainLauncher = true)]) and calls its lifecycle. On this backend
-// Game.Run() blocks inside OnCreate until the game exits; then the activity is stopped and
-// destroyed, as Android does when the app is closed.
+// Game.Run() blocks inside OnCreate until the game exits; meanwhile the activity resumes each
+// time the game's window is activated (see Activity.SetContentView). Then the activity is
+// stopped and destroyed, as Android does when the app is closed.
 using System;
 using System.Linq;
 using System.Reflection;

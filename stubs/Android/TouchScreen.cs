@@ -20,14 +20,12 @@ namespace Android.App
 
         TouchScreen(Game game) : base(game) { }
 
-        /// <summary>Adds the touch screen to the running game once.</summary>
-        internal static void Attach()
+        /// <summary>Adds the touch screen to the running game and returns the game.</summary>
+        internal static Game Attach()
         {
             var game = (Game)typeof(Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            foreach (IGameComponent c in game.Components)
-                if (c is TouchScreen)
-                    return;
             game.Components.Add(new TouchScreen(game));
+            return game;
         }
 
         /// <summary>Hands one touch event to the TouchPanel, as the phone's system does.</summary>

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Android.App;
+using Android.Views;
 using EverCrawl;
 using Xunit;
 
@@ -20,6 +21,10 @@ namespace Game.Tests
         [DllImport("libXtst.so.6")] static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, ulong delay);
         [DllImport("libXtst.so.6")] static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool press, ulong delay);
         [DllImport("libXtst.so.6")] static extern int XTestFakeKeyEvent(IntPtr display, uint keycode, bool press, ulong delay);
+        [DllImport("libX11.so.6")] static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [DllImport("libX11.so.6")] static extern IntPtr XCreateSimpleWindow(IntPtr display, IntPtr parent, int x, int y, uint width, uint height, uint border, ulong borderColour, ulong background);
+        [DllImport("libX11.so.6")] static extern int XMapWindow(IntPtr display, IntPtr window);
+        [DllImport("libX11.so.6")] static extern int XDestroyWindow(IntPtr display, IntPtr window);
 
         static bool waitFor(Func<bool> condition, int seconds = 30)
         {
@@ -69,6 +74,21 @@ namespace Game.Tests
 
             Assert.True(waitFor(() => game.utils.gamestate == "MAIN"));
             IntPtr display = XOpenDisplay(IntPtr.Zero);
+
+            // Another window takes the focus; when it goes, the game's window is activated again
+            // and the activity resumes, setting the view's full-screen flags again.
+            var view = (View)typeof(Activity1).GetField("_view", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Microsoft.Xna.Framework.Game.Activity);
+            view.SystemUiVisibility = 0;
+            IntPtr other = XCreateSimpleWindow(display, XDefaultRootWindow(display), 0, 0, 100, 100, 0, 0, 0);
+            XMapWindow(display, other);
+            XFlush(display);
+            Assert.True(waitFor(() => !game.IsActive));
+            Assert.Equal((StatusBarVisibility)0, view.SystemUiVisibility);
+            XDestroyWindow(display, other);
+            XFlush(display);
+            Assert.True(waitFor(() => game.IsActive && view.SystemUiVisibility == (StatusBarVisibility)5894));
+            Assert.Single(game.Components, c => c is TouchScreen);
+
             XTestFakeMotionEvent(display, -1, (int)game.utils.deviceDimensions.X / 2, (int)game.utils.deviceDimensions.Y / 2, 0);
             press(display, down => XTestFakeButtonEvent(display, 1, down, 0));
             Assert.True(waitFor(() => game.utils.gamestate == "MAIN_MENU"));
