@@ -60,10 +60,12 @@ namespace EverCrawl
         }
         public void UpdateFrame(float elapsed, bool loop, int framecount, int framesPerSec)
         {
-            // A changed frame count restarts at frame 0, which keeps Frame below the new count.
+            // A changed frame count restarts at frame 0 and a fresh cycle, which keeps Frame and
+            // the cycle's advance count below the new count.
             if (this.framecount != framecount)
             {
                 Frame = 0;
+                bla = 0;
             }
 
             this.loop = loop;

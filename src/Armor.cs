@@ -142,6 +142,7 @@ namespace EverCrawl
         {
             parent = t;
             t.addEntity(this);
+            bounced = false;
             jump();
         }
     }

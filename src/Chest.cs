@@ -91,7 +91,7 @@ namespace EverCrawl
 
         public bool damage(int damage, bool critical, Player pl = null)
         {
-            if (pl != null)
+            if (pl != null && state == 0)
             {
                 game.utils.snd.playSnd("chest_open");
                 state = 1;

@@ -694,6 +694,7 @@ namespace EverCrawl
 
             queue = new Dictionary<int, Row>();
             biomeChange = new Dictionary<int, int>();
+            preserved = new List<Row>();
             loopStage = "WAITING";
             level = 0;
             biome = 0;
@@ -2025,7 +2026,7 @@ namespace EverCrawl
             {
                 List<Row> rows = parent.getRows();
                 int index = rows.IndexOf(this);
-                if (rows.Count > index + 1 && rows[index + 1] != null)
+                if (index >= 0 && rows.Count > index + 1 && rows[index + 1] != null)
                 {
                     return rows[index + 1].getTiles();
                 }

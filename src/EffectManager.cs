@@ -347,6 +347,7 @@ namespace EverCrawl
             public void scroll(float speed)
             {
                 pos.Y += speed;
+                targetY += speed;
             }
         }
     }

@@ -49,8 +49,8 @@ namespace EverCrawl
             // make flower trigger (where flower spit will hit)
             if (trigger == null)
             {
-                // The trigger is made on the first update, not in the constructor. getNextTile may
-                // return null, which would fail at addEntity.
+                // The trigger is made on the first update, not in the constructor. A flower facing
+                // the board's edge has no tile to spit on, so it gets no trigger.
                 Tile target = null;
                 
                 // where to put
@@ -58,6 +58,8 @@ namespace EverCrawl
                     target = parent.getNextTile("E");
                 else
                     target = parent.getNextTile("W");
+                if (target == null)
+                    return;
 
                 // add damage box
                 trigger = new FlowerTrigger(target, game, this);

@@ -82,9 +82,9 @@ namespace EverCrawl
                         }
                         else
                         {
-                            // A roll of 0 to 100 hits when it is above missChance. With 25, that
-                            // is 75 of the 101 outcomes.
-                            if (game.utils.rand.Next(0, 101) > missChance)
+                            // A roll of 0 to 100 hits when it is not below missChance. With 25,
+                            // that is 76 of the 101 outcomes, and with 0 every roll hits.
+                            if (game.utils.rand.Next(0, 101) >= missChance)
                             {
 
                                 state = "HIT";

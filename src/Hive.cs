@@ -210,10 +210,11 @@ namespace EverCrawl
             // Runs outside the waiting check so wasps keep flying while the hive is held or
             // waiting.
             if(wasps.Count > 0) {
+                // The wasps have landed once every projectile has; a landed one keeps reporting
+                // true.
+                projDone = true;
                 foreach(Projectile wasp in wasps) {
-                    // Only the result of the last projectile in the list is kept, so all wasps are
-                    // taken to land when that one does.
-                    projDone = wasp.update(elapsed);
+                    projDone &= wasp.update(elapsed);
                 }
 
                 if(projDone) {

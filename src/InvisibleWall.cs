@@ -57,6 +57,7 @@ namespace EverCrawl
         public void setTile(Tile t)
         {
             parent = t;
+            pos = t.getPos();
             t.addEntity(this);
             jump();
         }

@@ -183,6 +183,7 @@ namespace EverCrawl
             this.spr.setFrame(0);
             this.jumpSpeed = 0f;
             this.zoffset = 0f;
+            this.bounced = false;
         }
 
         /// <summary>
@@ -431,6 +432,7 @@ namespace EverCrawl
             this.spr.setFrame(0);
             this.jumpSpeed = 0f;
             this.zoffset = 0f;
+            this.bounced = false;
         }
 
         public void drop(Tile t)
@@ -666,6 +668,7 @@ namespace EverCrawl
             this.spr.setFrame(0);
             this.jumpSpeed = 0f;
             this.zoffset = 0f;
+            this.bounced = false;
         }
 
         public void drop(Tile t)

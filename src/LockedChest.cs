@@ -97,8 +97,8 @@ namespace EverCrawl
         public bool damage(int damage, bool critical, Player pl = null)
         {
             // Hits without a player are ignored, so the drops always have a player to auto-pick
-            // into.
-            if (pl != null)
+            // into, and so are hits on a chest that is already open or spent.
+            if (pl != null && state == 0)
             {
                 game.utils.snd.playSnd("chest_open");
                 state = 1;

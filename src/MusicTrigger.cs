@@ -68,6 +68,7 @@ namespace EverCrawl
         public void setTile(Tile t)
         {
             this.parent = t;
+            this.pos = t.getPos();
             t.addEntity(this);
         }
     }

@@ -806,16 +806,16 @@ namespace EverCrawl
                             }
                             else
                             {
-                                // The roll is 0 to 100 and a hit needs it to be strictly greater
-                                // than the miss chance. A missChance of 10 misses on 11 of 101
-                                // rolls, and confusion adds 20 to that.
+                                // The roll is 0 to 100 and a hit needs it to be at least the miss
+                                // chance. A missChance of 10 misses on 10 of 101 rolls, 0 never
+                                // misses, and confusion adds 20 to that.
                                 int hit = game.utils.rand.Next(0, 0x65);
                                 int missChanceVal = missChance;
                                 if (life.hasAilment(Life.CONFUSED))
                                 {
                                     missChanceVal += 20;
                                 }
-                                if (hit > missChanceVal)
+                                if (hit >= missChanceVal)
                                 {
                                     //Hit
                                     state = "HIT";
@@ -1846,11 +1846,11 @@ namespace EverCrawl
                     game.utils.effectManager.addEffect("SPLASH", new Vector2(pos.X + 4, pos.Y - 28), 0);
                     game.utils.snd.playSnd("drown");
                     ((Water)e).Trigger();
-                    // currentTile is swapped to the exit without removeEntity/addEntity, so the
-                    // tile's entity list still holds the hero on the hazard tile. The attack timer
-                    // (30 for water, 40 for a pit) is how long the hero stays hidden before
-                    // reappearing.
+                    // The hero moves to the exit tile's entity list. The attack timer (30 for
+                    // water, 40 for a pit) is how long the hero stays hidden before reappearing.
+                    currentTile.removeEntity(this);
                     currentTile = ((Water)e).getExit();
+                    currentTile.addEntity(this);
                 }
                 else
                 {
@@ -1870,7 +1870,9 @@ namespace EverCrawl
                     game.utils.effectManager.addEffect("FALL", new Vector2(pos.X, pos.Y), 0);
                     game.utils.snd.playSnd("fall", "REPLACE");
                     ((Pit)e).Trigger();
+                    currentTile.removeEntity(this);
                     currentTile = ((Pit)e).getExit();
+                    currentTile.addEntity(this);
                 }
                 else
                 {

@@ -65,7 +65,7 @@ namespace EverCrawl
                     if (attack == 1)
                     {
                         if (state == "ATTACKING_CRITICAL") { state = "HIT_CRIT"; }
-                        else if (game.utils.rand.Next(0, 101) > missChance) { state = "HIT"; }
+                        else if (game.utils.rand.Next(0, 101) >= missChance) { state = "HIT"; }
                         else
                         {
                             game.utils.effectManager.addTextEffect("miss", new Vector2(pos.X + 5, pos.Y - 22), currentTile.getRowDepth() - 0.01f);

@@ -35,5 +35,32 @@ namespace Game.Tests
                 Assert.Equal(0, player.getGold());
             }
         }
+
+        [Fact]
+        public void ChestsOpenOnlyOnceAndAFlowerFacingTheBoardsEdgeIsHarmless()
+        {
+            using (var s = new Session())
+            {
+                s.startRun();
+                Player player = s.game.dungeon.getPlayer();
+                Tile ahead = player.getCurrentTile().getNextTile("N");
+                var locked = new LockedChest(ahead, s.game);
+                var chest = new Chest(ahead.getNextTile("W"), s.game);
+                ahead.addEntity(locked);
+                ahead.getNextTile("W").addEntity(chest);
+                Tile edge = ahead.getNextTile("E").getNextTile("E");
+                Assert.Null(edge.getNextTile("E"));
+                edge.addEntity(new Flower(edge, s.game, null, 2));
+                s.tick(2);
+
+                Assert.True(locked.damage(1, false, player));
+                Assert.True(chest.damage(1, false, player));
+                Assert.True(s.until(() => locked.getState() == 3 && chest.getState() == 3));
+                Assert.False(locked.damage(1, false, player));
+                Assert.False(chest.damage(1, false, player));
+                Assert.Equal(3, locked.getState());
+                Assert.Equal(3, chest.getState());
+            }
+        }
     }
 }

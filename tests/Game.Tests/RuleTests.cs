@@ -1,5 +1,6 @@
 using System;
 using EverCrawl;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace Game.Tests
@@ -137,6 +138,17 @@ namespace Game.Tests
                 s.navOk();
                 Assert.Equal("GAME", s.utils.gamestate);
             }
+        }
+
+        [Fact]
+        public void AnAnimationThatChangesItsFrameCountStillCompletesItsCycles()
+        {
+            var spr = new AniSprite(Vector2.Zero, null);
+            for (int i = 0; i < 6; i++)
+                spr.UpdateFrame(0.2f, true, 8, 10);
+            for (int i = 0; i < 4; i++)
+                spr.UpdateFrame(0.2f, true, 4, 10);
+            Assert.True(spr.getDone());
         }
 
         [Fact]
