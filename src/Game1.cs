@@ -186,6 +186,7 @@ namespace EverCrawl
                 utils.setGameScale();
                 // The target is sized at game resolution times the integer scale, e.g. 180×196 at
                 // scale 4 gives 720×784.
+                gamespace?.Dispose();
                 gamespace = new RenderTarget2D(GraphicsDevice, utils.gameWidth * utils.scale, utils.gameHeight * utils.scale);
             }
 

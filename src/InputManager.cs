@@ -248,14 +248,14 @@ namespace EverCrawl
                     }
                     else if (dir == 'E')
                     {
-                        if (vec.X < 0)
+                        if (vec.X > 0)
                             return true;
                         else
                             return false;
                     }
                     else if (dir == 'W')
                     {
-                        if (vec.X > 0)
+                        if (vec.X < 0)
                             return true;
                         else
                             return false;

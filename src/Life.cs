@@ -76,8 +76,8 @@ namespace EverCrawl
             else
             {
                 // An odd max ends in one extra half-slot outline. Example: max 5 draws two full
-                // outlines and the half outline at slot 2. With max 1 the loop does not run and J
-                // stays 0, so the half outline is drawn at slot 1.
+                // outlines and the half outline at slot 2; max 1 draws only the half outline, at
+                // slot 0.
                 int n = max / 2;
                 int J = 0;
                 for (int i = 0; i < n; i++)
@@ -85,7 +85,7 @@ namespace EverCrawl
                     J = i;
                     batch.Draw(sheet, new Vector2(9 + J * 12, 4), new Rectangle(22, 128, 11, 13), Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.61f);
                 }
-                J = J + 1;
+                J = n;
                 batch.Draw(sheet, new Vector2(9 + J * 12, 4), new Rectangle(66, 128, 11, 13), Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.61f);
             }
             if (poisonAilment > 0)

@@ -64,20 +64,24 @@ namespace EverCrawl
 
         public void updateVolumes()
         {
-            // Only a fade downward is handled here. Each frame lowers bgmVol by musicShiftSpeed
-            // until it reaches bgmVal; a raise (bgmVol below bgmVal) takes no step here.
+            // Each frame moves bgmVol by musicShiftSpeed toward bgmVal: down for a duck or a
+            // fade-out, up when resetMusicVol raises the target again (not while muted).
             if(bgmVol > bgmVal)
             {
                 bgmVol -= musicShiftSpeed;
 
-                // Reaching the target always stops every track and restores the default level of
-                // 0.5, so a fade used only to duck the music also ends playback.
+                // A fade-out, whose target is 0, stops every track once it gets there and brings
+                // back the level it faded from; a duck keeps the music playing at its lower level.
                 if(bgmVol <= bgmVal)
                 {
                     bgmVol = bgmVal;
                     musicShiftSpeed = 0.0f;
-                    stopBGM();
-                    bgmVal = 0.5f;
+                    if (bgmVal == 0)
+                    {
+                        stopBGM();
+                        bgmVal = musicShiftValue;
+                        musicShiftValue = 0;
+                    }
                     foreach (var entry in musicInstances)
                     {
                         entry.Value.Volume = bgmVal;
@@ -90,6 +94,18 @@ namespace EverCrawl
                         entry.Value.Volume = bgmVol;
                     }
                 }    
+            }
+            else if (bgmVol < bgmVal && musicShiftSpeed > 0 && !muteMusic)
+            {
+                bgmVol = Math.Min(bgmVol + musicShiftSpeed, bgmVal);
+                if (bgmVol == bgmVal)
+                {
+                    musicShiftSpeed = 0.0f;
+                }
+                foreach (var entry in musicInstances)
+                {
+                    entry.Value.Volume = bgmVol;
+                }
             }
 
         }
@@ -155,7 +171,7 @@ namespace EverCrawl
                             soundInstances[snd].Stop();
                             soundInstances[snd].Dispose();
                             soundInstances.Remove(snd);
-                            playSnd(snd, volPercent, pitch, pan, "REPLACE", false);
+                            playSnd(snd, volPercent, pitch, pan, "REPLACE", queue);
                             return;
                         }
 
@@ -194,14 +210,21 @@ namespace EverCrawl
                     }
                     else if (mode == "FORCE")
                     {
-                        // Each FORCE call adds a fresh instance under the key snd plus a count of
-                        // keys containing snd, so a third forced "bomb_land" becomes "bomb_land2".
-                        // These extra instances are never removed here, so the dictionary grows
-                        // with every forced play.
-                        var count = soundInstances.Where(k => k.Key.Contains(snd)).Count();
+                        // Each FORCE call plays under the key snd plus a number, "bomb_land0",
+                        // "bomb_land1" and so on: the first whose instance has stopped and is not
+                        // queued is played again, and a new instance is added only while all of
+                        // them are busy.
+                        var count = 0;
+                        while (soundInstances.ContainsKey(snd + count) && (soundInstances[snd + count].State != SoundState.Stopped || soundQueue.Contains(snd + count)))
+                        {
+                            count++;
+                        }
                         string key = snd + count.ToString();
 
-                        soundInstances[key] = sounds[sound].CreateInstance();
+                        if (!soundInstances.ContainsKey(key))
+                        {
+                            soundInstances[key] = sounds[sound].CreateInstance();
+                        }
 
                         soundInstances[key].Pitch = pitch;
                         soundInstances[key].Pan = pan;
@@ -1070,9 +1093,8 @@ namespace EverCrawl
             {
                 if (currentTrack != null)
                 {
-                    // The indexer throws if currentTrack has no instance, for example after
-                    // clearMusicBank, before the null test is reached.
-                    if (this.musicInstances[currentTrack] != null)
+                    // currentTrack may have no instance, for example after clearMusicBank.
+                    if (musicInstances.ContainsKey(currentTrack) && this.musicInstances[currentTrack] != null)
                     {
                         this.musicInstances[currentTrack].Pause();
                     }
@@ -1119,18 +1141,20 @@ namespace EverCrawl
 
         /// <summary>
         /// Sets a zero target with a fixed speed; updateVolumes then lowers the volume by 0.007 per
-        /// update and stops all music when it reaches the target.
+        /// update and stops all music when it reaches the target. The level it fades from is kept
+        /// with any ducked amount, for the music that follows.
         /// </summary>
         public void musicFadeOut()
         {
             this.musicShiftSpeed = 0.007f;
+            this.musicShiftValue += bgmVal;
             this.bgmVal = 0;
         }
 
         public void setSFXVol(float vol)
         {
             this.sfxVal = vol;
-            this.sfxVol = sfxVal;
+            this.sfxVol = muteSnd ? 0.0f : sfxVal;
         }
 
         public float getSFXVol()

@@ -213,7 +213,8 @@ namespace EverCrawl
 				else if (scorestate > 0)
 				{
                     // A tap during states 1-4 skips straight to the final values and to the
-                    // experience step.
+                    // experience step. The experience is what the total adds to totalCurrent, as
+                    // in state 3; in state 4 that was already set.
                     if (scorestate < 5 && game.utils.input.checkInput("ANYWHERE"))
                     {
                         rowsCurrent = game.utils.rows;
@@ -222,7 +223,8 @@ namespace EverCrawl
                         // Enemies count double in the total. For example, 30 rows, 4 enemies and
                         // 12 coins give 30 + 8 + 12 = 50.
                         totalActual = game.utils.rows + game.utils.enemies * 2 + game.utils.coins;
-                        targetProgress = totalActual ;
+                        if (scorestate < 4)
+                            targetProgress = totalActual - totalCurrent;
                         totalCurrent = totalActual;
                         scorestate = 5;
                     }
@@ -569,7 +571,7 @@ namespace EverCrawl
 						}
 						// winDelay is armed to 60 by setWinCrown. When it reaches 0 the game is
 						// marked beaten and saved, and the win tally begins.
-						if (winDelay != 0 || game.utils.gamestate == "GAME")
+						if (winDelay != 0 && game.utils.gamestate == "GAME")
 						{
 							winDelay--;
 							if (winDelay == 0)

@@ -1,6 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
 using EverCrawl;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 
 namespace Game.Tests
@@ -120,7 +126,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ATapOutsideEveryButtonDoesNothingAndAHeldButtonActsOnce()
+        public void ATapOutsideEveryButtonDoesNothingAHeldButtonActsOnceAndADragFollowsTheFinger()
         {
             using (var s = new Session())
             {
@@ -137,6 +143,16 @@ namespace Game.Tests
                 s.navUp();
                 s.navOk();
                 Assert.Equal("GAME", s.utils.gamestate);
+
+                s.touch(TouchLocationState.Pressed, 90, 246);
+                s.tick();
+                Assert.True(s.utils.input.checkInput("BAR", true));
+                s.touch(TouchLocationState.Moved, 95, 246);
+                s.tick();
+                Assert.True(s.utils.input.checkDrag("BAR", 0, 'E'));
+                Assert.False(s.utils.input.checkDrag("BAR", 0, 'W'));
+                s.touch(TouchLocationState.Released, 95, 246);
+                s.tick();
             }
         }
 
@@ -149,6 +165,47 @@ namespace Game.Tests
             for (int i = 0; i < 4; i++)
                 spr.UpdateFrame(0.2f, true, 4, 10);
             Assert.True(spr.getDone());
+        }
+
+        [Fact]
+        public void MusicDucksAndComesBackAFadeOutStopsItAndAForcedSoundReusesItsStoppedInstance()
+        {
+            using (var s = new Session())
+            {
+                s.toMainMenu();
+                SoundPlayer snd = s.utils.snd;
+                snd.setBGMVol(0.4f, true);
+                snd.triggerBGM("biome_01", true);
+                snd.shiftVolPercentage(70);
+                s.tick(60);
+                Assert.Equal(0.12f, snd.getBGMVol(), 3);
+                Assert.Equal(0.4f, snd.getBGMVal(), 3);
+                Assert.True(snd.resumeBGM());
+
+                snd.resetMusicVol();
+                s.tick(60);
+                Assert.Equal(0.4f, snd.getBGMVol(), 3);
+
+                snd.musicFadeOut();
+                s.tick(90);
+                Assert.False(snd.resumeBGM());
+                Assert.Equal(0.4f, snd.getBGMVal(), 3);
+
+                snd.triggerBGM("biome_02", true);
+                snd.clearMusicBank();
+                snd.pauseBGM();
+
+                const BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+                var sounds = (Dictionary<string, SoundEffect>)typeof(SoundPlayer).GetField("sounds", field).GetValue(snd);
+                var instances = (Dictionary<string, SoundEffectInstance>)typeof(SoundPlayer).GetField("soundInstances", field).GetValue(snd);
+                sounds["block"] = new SoundEffect(new byte[882], 44100, AudioChannels.Mono);
+                for (int i = 0; i < 4; i++)
+                {
+                    snd.playSnd("block", "FORCE");
+                    Assert.True(SpinWait.SpinUntil(() => instances.Values.All(instance => instance.State == SoundState.Stopped), 2000));
+                }
+                Assert.Equal(new[] { "block", "block0" }, instances.Keys);
+            }
         }
 
         [Fact]

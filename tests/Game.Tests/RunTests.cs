@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using EverCrawl;
 using Xunit;
 
@@ -115,6 +116,15 @@ namespace Game.Tests
                 Assert.True(s.until(() => player.getState() == "IDLE", 600));
                 Assert.False(player.isDead());
                 Assert.Equal(0, s.game.profileGold);
+
+                // Dying again and skipping the tally adds only what the run gained since.
+                player.changeGold(30);
+                player.damage(99);
+                var scorestate = typeof(UI).GetField("scorestate", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True(s.until(() => (int)scorestate.GetValue(s.utils.ui) == 1, 3000));
+                s.tap(90, 160);
+                Assert.True(s.until(() => s.game.profileGold == 150, 3000));
+                Assert.Equal(150, s.utils.progressManager.progress);
             }
         }
 

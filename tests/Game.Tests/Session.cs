@@ -75,7 +75,7 @@ namespace Game.Tests
             return condition();
         }
 
-        void touch(TouchLocationState state, float x, float y)
+        public void touch(TouchLocationState state, float x, float y)
         {
             TouchScreen.Touch(state, new Vector2(x * utils.scale + utils.gameDrawOffsetX, y * utils.scale + utils.gameDrawOffsetY));
         }
