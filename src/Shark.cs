@@ -30,7 +30,7 @@ namespace EverCrawl
             this.dodgeChance = 2;
             this.life = new Life(3, 3, game, false, false);
 
-            // Zda bude mit oboji nebo ne
+            // One in three sharks starts with a random armoured point.
             if (game.utils.rand.Next(0, 3) == 0) { this.life.setRandomArmored(); }
 
             this.state = "WAITING";

@@ -58,10 +58,9 @@ namespace EverCrawl
             this.pos = currentTile.getPos();
             shooting = false;
 
-            // Nastaveni enum stavu eventu na dany
+            // The event starts unfired.
             eventStatus = 0;
 
-            // Smer muze byt pouze pokud stoji na kraji raftu
             if (currentTile.getPosition() == 4)
             {
                 // Facing follows the edge of the raft: position 4 faces left (flipped sprite),
@@ -369,7 +368,7 @@ namespace EverCrawl
         // ------------------------------------------
         // Event trigger
 
-        // 1 - celkove stav eventu (trigger condition)
+        // Whether the event may start (the trigger condition).
         public bool ready()
         {
             // Fires once, the first time the row level is above 1. That frame returns false, so
@@ -408,7 +407,7 @@ namespace EverCrawl
             }
         }
 
-        // 2 - zjistit jestli byl dokoncen
+        // Whether the event has finished.
         public bool done()
         {
             return eventDone;
@@ -416,7 +415,7 @@ namespace EverCrawl
 
         public void doEvent()
         {
-            // 3 - jednotlive tahy udalosti
+            // One step of the event.
             if (!shooting)
             {
                 shooting = true;
@@ -488,7 +487,7 @@ namespace EverCrawl
             }
         }
 
-        // Po dokonceni eventu rucne vynulovat stav eventu
+        // Once the event has finished, its state must be reset by hand.
         public void reset()
         {
             proj = null;
@@ -502,9 +501,9 @@ namespace EverCrawl
 
 
         // ------------------------------------------
-        // POMOCNE
+        // Helpers
 
-        // Targetovani hrace - nahodne jedno z policek N, NW, NE od hrace
+        // Targets one of the tiles N, NW and NE of the player, picked at random.
         public void getTarget()
         {
             Player p = game.dungeon.getPlayer();

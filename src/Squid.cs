@@ -10,7 +10,7 @@ namespace EverCrawl
     class Squid : Enemy
     {
 
-        // 0 - Neciluje nikam, 1 - Vybiha do charge pozice, 2 - Poskozuje policko pred sebou
+        // 0: not aiming, 1: moving into the charge position, 2: damaging the tile in front.
         protected int charging;
 
         public Squid(Tile t, Game1 game) : base()
