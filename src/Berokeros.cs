@@ -202,28 +202,28 @@ namespace EverCrawl
                     //do a quick flashing animation
                     if (deadstep < 20)
                     {
-                        int rando = game.utils.rand.Next(0, 5);
-                        if (rando == 0)
+                        int spot = game.utils.rand.Next(0, 5);
+                        if (spot == 0)
                         {
                             game.utils.effectManager.addEffect("ENEMY_DEAD", new Vector2(drawPos.X - 10, drawPos.Y - 10),
                             currentTile.getRowDepth() - 0.001f);
                         }
-                        else if (rando == 1)
+                        else if (spot == 1)
                         {
                             game.utils.effectManager.addEffect("ENEMY_DEAD", new Vector2(drawPos.X + 30, drawPos.Y - 10),
                             currentTile.getRowDepth() - 0.001f);
                         }
-                        else if (rando == 2)
+                        else if (spot == 2)
                         {
                             game.utils.effectManager.addEffect("ENEMY_DEAD", new Vector2(drawPos.X + 10, drawPos.Y + 10),
                             currentTile.getRowDepth() - 0.001f);
                         }
-                        else if (rando == 3)
+                        else if (spot == 3)
                         {
                             game.utils.effectManager.addEffect("ENEMY_DEAD", new Vector2(drawPos.X - 10, drawPos.Y + 30),
                             currentTile.getRowDepth() - 0.001f);
                         }
-                        else if (rando == 4)
+                        else if (spot == 4)
                         {
                             game.utils.effectManager.addEffect("ENEMY_DEAD", new Vector2(drawPos.X + 30, drawPos.Y + 30),
                             currentTile.getRowDepth() - 0.001f);

@@ -139,7 +139,7 @@ namespace EverCrawl
                 if (this.poof.getFrame() < 3)
                 {
                     float depth = parent.getRowDepth(); 
-                    spr.DrawFrame(batch, this.drawPos, depth, 32, 32, 255, 6);
+                    spr.DrawFrame(batch, this.drawPos, depth, Game1.tileSize, Game1.tileSize, 255, 6);
 
                     batch.Draw(game.utils.spriteManager.getTexture("GENERIC"), new Vector2(this.pos.X + 3, this.pos.Y + 16), game.utils.actorShadow, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.9f);
                 }
@@ -147,7 +147,7 @@ namespace EverCrawl
             else
             {
                 float depth = parent.getRowDepth();
-                spr.DrawFrame(batch, this.drawPos, depth, 32, 32, 255, 6);
+                spr.DrawFrame(batch, this.drawPos, depth, Game1.tileSize, Game1.tileSize, 255, 6);
 
                 batch.Draw(game.utils.spriteManager.getTexture("GENERIC"), new Vector2(this.pos.X + 3, this.pos.Y + 16), game.utils.actorShadow, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.9f);
             }

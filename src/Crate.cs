@@ -306,7 +306,7 @@ namespace EverCrawl
         {
             // The hit box is a fixed 32x32 square at the tile position, ignoring the sprite size
             // and drawOffset.
-            return new Rectangle((int)pos.X, (int)pos.Y, 32, 32);
+            return new Rectangle((int)pos.X, (int)pos.Y, Game1.tileSize, Game1.tileSize);
         }
 
         public void jump()

@@ -127,16 +127,16 @@ namespace EverCrawl
                     // leave it right away.
                     if (player.getState() == "HIT")
                     {
-                        // A ranger at full life deals 2 damage on a normal hit, but this bonus
-                        // does not trigger the fighter's collateral hit.
-                        if (player.getClass() == 6 && player.getLife().isMaxLife()) //ranger skill bonus
+                        // A healer at full life deals 2 damage on a normal hit, but this bonus
+                        // does not trigger the lancer's collateral hit.
+                        if (player.getClass() == PlayerClasses.HEALER && player.getLife().isMaxLife())
                         {
                             adversary.damage(2, false, player);
                         }
                         else
                         {
                             adversary.damage(1, false, player);
-                            if (player.getClass() == 3)//fighter skill
+                            if (player.getClass() == PlayerClasses.LANCER)
                             {
                                 hitCollateral();
                             }
@@ -145,7 +145,7 @@ namespace EverCrawl
                     else if (player.getState() == "HIT_CRIT")
                     {
                         adversary.damage(2, true, player);
-                        if (player.getClass() == 3)//fighter skill
+                        if (player.getClass() == PlayerClasses.LANCER)
                         {
                             hitCollateral();
                         }
@@ -819,7 +819,7 @@ namespace EverCrawl
         }
 
         /// <summary>
-        /// The fighter's extra damage. It deals 1 damage to every other enemy in the same five
+        /// The lancer's extra damage. It deals 1 damage to every other enemy in the same five
         /// tiles that enemyScan checks. It uses fixed rows 0 and 1, which assumes the player stands
         /// on the bottom row.
         /// </summary>

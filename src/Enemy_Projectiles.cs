@@ -219,7 +219,7 @@ namespace EverCrawl
                 this.pos = this.parent.getPos();
                 // Water draws at a fixed depth of 0.8 using the current sprite row, which starts
                 // at 1 and can only drop to 0.
-                this.spr.DrawFrame(batch, this.pos, 0.8f, 32, 32, 255, this.spriteRow);
+                this.spr.DrawFrame(batch, this.pos, 0.8f, Game1.tileSize, Game1.tileSize, 255, this.spriteRow);
             }
         }
 

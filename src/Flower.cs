@@ -95,7 +95,7 @@ namespace EverCrawl
             else
                 drawPos.X = pos.X + 2;
             drawPos.Y = pos.Y - 4;
-            spr.DrawFrame(batch, drawPos, parent.getRowDepth(), 32, 32, 255, 0, 0, Vector2.Zero, Color.White, flip);
+            spr.DrawFrame(batch, drawPos, parent.getRowDepth(), Game1.tileSize, Game1.tileSize, 255, 0, 0, Vector2.Zero, Color.White, flip);
             batch.Draw(game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 3, pos.Y + 16), game.utils.actorShadow, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.9f);
         }
 
@@ -331,7 +331,7 @@ namespace EverCrawl
 
         public Rectangle getTargetPosition()
         {
-            return new Rectangle((int)pos.X, (int) pos.Y, 32, 32);
+            return new Rectangle((int)pos.X, (int)pos.Y, Game1.tileSize, Game1.tileSize);
         }
 
         public void jump()

@@ -86,7 +86,7 @@ namespace EverCrawl
 
         public Rectangle getTargetPosition()
         {
-            return new Rectangle((int)pos.X, (int)pos.Y, 32, 32);
+            return new Rectangle((int)pos.X, (int)pos.Y, Game1.tileSize, Game1.tileSize);
         }
 
         public void jump()

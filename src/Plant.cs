@@ -246,24 +246,24 @@ namespace EverCrawl
                     // Spikes are drawn 32 px apart, one per tile, starting next to the Plant. They
                     // are drawn at depth 0 and only until each animation finishes.
                     if (waveTarget > 0 && !atk1.getDone())
-                        atk1.DrawFrame(batch, new Vector2(currentTile.getPos().X + 32, currentTile.getPos().Y), 0, 32, 32);
+                        atk1.DrawFrame(batch, new Vector2(currentTile.getPos().X + 32, currentTile.getPos().Y), 0, Game1.tileSize, Game1.tileSize);
                     if (waveTarget > 1 && !atk2.getDone())
-                        atk2.DrawFrame(batch, new Vector2(currentTile.getPos().X + 64, currentTile.getPos().Y), 0, 32, 32);
+                        atk2.DrawFrame(batch, new Vector2(currentTile.getPos().X + 64, currentTile.getPos().Y), 0, Game1.tileSize, Game1.tileSize);
                     if (waveTarget > 2 && !atk3.getDone())
-                        atk3.DrawFrame(batch, new Vector2(currentTile.getPos().X + 96, currentTile.getPos().Y), 0, 32, 32);
+                        atk3.DrawFrame(batch, new Vector2(currentTile.getPos().X + 96, currentTile.getPos().Y), 0, Game1.tileSize, Game1.tileSize);
                     if (waveTarget > 3 && !atk4.getDone())
-                        atk4.DrawFrame(batch, new Vector2(currentTile.getPos().X + 128, currentTile.getPos().Y), 0, 32, 32);
+                        atk4.DrawFrame(batch, new Vector2(currentTile.getPos().X + 128, currentTile.getPos().Y), 0, Game1.tileSize, Game1.tileSize);
                 }
                 else
                 {
                     if (waveTarget > 0 && !atk1.getDone())
-                        atk1.DrawFrame(batch, new Vector2(currentTile.getPos().X - 32, currentTile.getPos().Y), 0, 32, 32);
+                        atk1.DrawFrame(batch, new Vector2(currentTile.getPos().X - 32, currentTile.getPos().Y), 0, Game1.tileSize, Game1.tileSize);
                     if (waveTarget > 1 && !atk2.getDone())
-                        atk2.DrawFrame(batch, new Vector2(currentTile.getPos().X - 64, currentTile.getPos().Y), 0, 32, 32);
+                        atk2.DrawFrame(batch, new Vector2(currentTile.getPos().X - 64, currentTile.getPos().Y), 0, Game1.tileSize, Game1.tileSize);
                     if (waveTarget > 2 && !atk3.getDone())
-                        atk3.DrawFrame(batch, new Vector2(currentTile.getPos().X - 96, currentTile.getPos().Y), 0, 32, 32);
+                        atk3.DrawFrame(batch, new Vector2(currentTile.getPos().X - 96, currentTile.getPos().Y), 0, Game1.tileSize, Game1.tileSize);
                     if (waveTarget > 3 && !atk4.getDone()) 
-                        atk4.DrawFrame(batch, new Vector2(currentTile.getPos().X - 128, currentTile.getPos().Y), 0, 32, 32);
+                        atk4.DrawFrame(batch, new Vector2(currentTile.getPos().X - 128, currentTile.getPos().Y), 0, Game1.tileSize, Game1.tileSize);
                 }
             }
 

@@ -201,17 +201,17 @@ namespace EverCrawl
         {
             if(type == 5 || type == 6 || type == 8)
             {
-                spr.DrawFrame(batch, new Vector2(pos.X + 16, pos.Y + 16 + Z), 0, 32, 32, 255, type, 0, new Vector2(16, 16));
+                spr.DrawFrame(batch, new Vector2(pos.X + 16, pos.Y + 16 + Z), 0, Game1.tileSize, Game1.tileSize, 255, type, 0, new Vector2(16, 16));
                 batch.Draw(game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 8, pos.Y + 18), game.utils.itemShadow, Color.White, 0f, Vector2.Zero, 1, SpriteEffects.None, 0.9f);
             }
             else if(type == 7)
             {
-                spr.DrawFrame(batch, new Vector2(pos.X, pos.Y - 10 + Z), 0, 32, 32, 255, type, 0, Vector2.Zero);
+                spr.DrawFrame(batch, new Vector2(pos.X, pos.Y - 10 + Z), 0, Game1.tileSize, Game1.tileSize, 255, type, 0, Vector2.Zero);
                 batch.Draw(game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 8, pos.Y + 18), game.utils.itemShadow, Color.White, 0f, Vector2.Zero, 1, SpriteEffects.None, 0.9f);
             }
             else
             {
-                spr.DrawFrame(batch, new Vector2(pos.X + 16, pos.Y + 16), 0, 32, 32, 255, type, angle, new Vector2(16, 16));
+                spr.DrawFrame(batch, new Vector2(pos.X + 16, pos.Y + 16), 0, Game1.tileSize, Game1.tileSize, 255, type, angle, new Vector2(16, 16));
             }
         }
 
@@ -292,8 +292,8 @@ namespace EverCrawl
             currentTile = game.dungeon.getTileVector(new Vector2(pos.X + 8, pos.Y + 8));
             if(type == 6)
             {
-                Bomby tempBomby = new Bomby(currentTile, game, damage);
-                currentTile.addEntity(tempBomby);
+                Bomby bomby = new Bomby(currentTile, game, damage);
+                currentTile.addEntity(bomby);
             }
         }
     }

@@ -317,7 +317,7 @@ namespace EverCrawl
 
             if (damageFlash == 0)
             {
-                this.spr.DrawFrame(batch, this.drawPos, (float)depth, 48, 48, 255, 8, 0, Vector2.Zero, Color.White, flip);
+                this.spr.DrawFrame(batch, this.drawPos, depth, 48, 48, 255, 8, 0, Vector2.Zero, Color.White, flip);
             } else {
                 // The flash cell is at y 384, matching sprite row 8 (8 × 48).
                 batch.Draw(game.utils.spriteManager.getTexture("ENEMIES_FLASH"), this.drawPos, new Rectangle(0, 384, 48, 48), Color.White, 0, Vector2.Zero, 1, flip, (float)depth);

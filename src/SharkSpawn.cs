@@ -95,7 +95,7 @@ namespace EverCrawl
             // The fin is shown only while an animation run is in progress, with the delay at zero.
             if (!triggered && spriteDelayCount == 0)
             {
-                fin.DrawFrame(batch, parent.getPos(), 0.79f, 32, 32, 255, 0, 0f, Vector2.Zero, Color.White, SpriteEffects.None);
+                fin.DrawFrame(batch, parent.getPos(), 0.79f, Game1.tileSize, Game1.tileSize, 255, 0, 0f, Vector2.Zero, Color.White, SpriteEffects.None);
             }
         }
 
@@ -179,9 +179,9 @@ namespace EverCrawl
 
         public void spawnShark(Tile t)
         {
-            // oppos is the keypad key of the tile that triggered the spawn. It stays 0 if that
+            // triggerKey is the keypad key of the tile that triggered the spawn. It stays 0 if that
             // tile is not a neighbour, which leaves the search list empty.
-            int oppos = 0;
+            int triggerKey = 0;
             int dir = 0;
             int type = 0;
             int[] searchTiles = new int[0];
@@ -189,31 +189,31 @@ namespace EverCrawl
             {
                 if(t == spawnTile.Value)
                 {
-                    oppos = spawnTile.Key;
+                    triggerKey = spawnTile.Key;
                     break;
                 }
             }
             //stores the backup directions, so if the opposite tile is not free, go here first
             //must store directions as ints as it loops through the spots
-            if(oppos == 1)
+            if(triggerKey == 1)
             {
                 type = 1;
                 searchTiles = new int[] { 4, 2 };
             }
-            else if (oppos == 2)
+            else if (triggerKey == 2)
             {
                 searchTiles = new int[] { 6, 4, 1, 3 };
             }
-            else if (oppos == 3)
+            else if (triggerKey == 3)
             {
                 searchTiles = new int[] { 6, 2 };
             }
-            else if (oppos == 4)
+            else if (triggerKey == 4)
             {
                 type = 1;
                 searchTiles = new int[] { 7, 8 };
             }
-            else if (oppos == 6)
+            else if (triggerKey == 6)
             {
                 searchTiles = new int[] { 9, 8 };
             }

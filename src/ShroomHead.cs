@@ -119,14 +119,14 @@ namespace EverCrawl
                 if (poof.getFrame() < 3)
                 {
                     float depth = parent.getRowDepth();
-                    spr.DrawFrame(batch, drawPos, depth, 32, 32, 255, 0, 0, Vector2.Zero);
+                    spr.DrawFrame(batch, drawPos, depth, Game1.tileSize, Game1.tileSize, 255, 0, 0, Vector2.Zero);
                     batch.Draw(game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 3, pos.Y + 16), game.utils.actorShadow, Color.White, 0, Vector2.Zero, 1, 0, 0.9f);
                 }
             }
             else
             {
                 float depth = parent.getRowDepth();
-                spr.DrawFrame(batch, drawPos, depth, 32, 32, 255, 0, 0, Vector2.Zero);
+                spr.DrawFrame(batch, drawPos, depth, Game1.tileSize, Game1.tileSize, 255, 0, 0, Vector2.Zero);
                 batch.Draw(game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 3, pos.Y + 16), game.utils.actorShadow, Color.White, 0, Vector2.Zero, 1, 0, 0.9f);
             }
         }
@@ -193,8 +193,8 @@ namespace EverCrawl
                                 temp.damage(1, false);
                         }
 
-                        foreach (Tile temp2 in targets)
-                            foreach (Entity temp in temp2.getEntities())
+                        foreach (Tile target in targets)
+                            foreach (Entity temp in target.getEntities())
                             {
                                 if (temp is Player)
                                     ((Player)temp).damage(1, false, 0, 2);

@@ -291,14 +291,14 @@ namespace EverCrawl
 
             Tile pt = game.dungeon.getPlayerTile();
 
-            Tile opt = currentTile.getNextTile("S");
-            if (opt != null) {
-                Tile oopt = opt.getNextTile("S");
-                if (oopt != null) {
+            Tile below = currentTile.getNextTile("S");
+            if (below != null) {
+                Tile twoBelow = below.getNextTile("S");
+                if (twoBelow != null) {
                     // Compares tile identity, so the player must be exactly two rows straight down
                     // in the same column.
-                    if (pt == oopt) {
-                        nextTile = opt;
+                    if (pt == twoBelow) {
+                        nextTile = below;
                         if (nextTile.checkInteractable() == null)
                         {
                             game.utils.snd.playSnd("slime_move");

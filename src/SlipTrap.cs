@@ -34,7 +34,7 @@ namespace EverCrawl
         {
             pos = parent.getPos();
             // At depth 0.91 the trap draws under objects at 0.8.
-            spr.DrawFrame(batch, pos, 0.91f, 32, 32, 255, 0);
+            spr.DrawFrame(batch, pos, 0.91f, Game1.tileSize, Game1.tileSize, 255, 0);
         }
 
         public bool damage(int damage, bool critical, Player pl = null)

@@ -281,7 +281,7 @@ namespace EverCrawl
 
             if (damageFlash == 0)
             {
-                this.spr.DrawFrame(batch, this.drawPos, (float)depth, 48, 48, 255, 9, 0, Vector2.Zero, Color.White, flip);
+                this.spr.DrawFrame(batch, this.drawPos, depth, 48, 48, 255, 9, 0, Vector2.Zero, Color.White, flip);
             }
             else
             {
@@ -510,9 +510,9 @@ namespace EverCrawl
 
             // The three directions are shuffled by sorting on random keys, and the first one that
             // exists is used. If the player has none of N, NW, NE, the target stays null.
-            foreach (string dirr in new String[] { "N", "NW", "NE" }.OrderBy(x => game.utils.rand.Next()).ToArray())
+            foreach (string direction in new String[] { "N", "NW", "NE" }.OrderBy(x => game.utils.rand.Next()).ToArray())
             {
-                target = p.getCurrentTile().getNextTile(dirr);
+                target = p.getCurrentTile().getNextTile(direction);
                 if (target != null)
                 {
                     break;

@@ -40,9 +40,9 @@ namespace EverCrawl
         {
             pos = parent.getPos();
             // The final argument picks the state frame: 0 is armed, 1 is firing and 2 is spent.
-            if (!triggered) { spr.DrawFrame(batch, pos, 0.8f, 32, 32, 255, 0); return; }
-            if (triggered && !done) { spr.DrawFrame(batch, pos, 0.8f, 32, 32, 255, 1); return; }
-            spr.DrawFrame(batch, pos, 0.8f, 32, 32, 255, 2);
+            if (!triggered) { spr.DrawFrame(batch, pos, 0.8f, Game1.tileSize, Game1.tileSize, 255, 0); return; }
+            if (triggered && !done) { spr.DrawFrame(batch, pos, 0.8f, Game1.tileSize, Game1.tileSize, 255, 1); return; }
+            spr.DrawFrame(batch, pos, 0.8f, Game1.tileSize, Game1.tileSize, 255, 2);
         }
         public bool getDone() { return done; }
         public void trigger() { triggered = true; game.utils.snd.playSnd("spike_trigger"); }

@@ -222,7 +222,7 @@ namespace EverCrawl
 
             if (damageFlash == 0)
             {
-                this.spr.DrawFrame(batch, this.drawPos, (float)depth, 48, 48, 255, 7, 0, Vector2.Zero, Color.White, flip);
+                this.spr.DrawFrame(batch, this.drawPos, depth, 48, 48, 255, 7, 0, Vector2.Zero, Color.White, flip);
             }
             else
             {

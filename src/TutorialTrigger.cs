@@ -46,7 +46,7 @@ namespace EverCrawl
         {
             // The position is re-read every draw so the marker follows its tile.
             pos = parent.getPos();
-            spr.DrawFrame(batch, pos, 0.91f, 32, 32, 255);
+            spr.DrawFrame(batch, pos, 0.91f, Game1.tileSize, Game1.tileSize, 255);
         }
 
         /// <summary>

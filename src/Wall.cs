@@ -83,26 +83,26 @@ namespace EverCrawl
             Tile n = parent.getNextTile("N");
             Tile s = parent.getNextTile("S");
 
-            bool nu = false;
+            bool wallNorth = false;
             if (n != null)
-                nu = n.hasEntity("wall");
-            bool su = false;
+                wallNorth = n.hasEntity("wall");
+            bool wallSouth = false;
             if (s != null)
-                su = s.hasEntity("wall");
+                wallSouth = s.hasEntity("wall");
 
             if (tilePos == 0)
             {
-                if (nu && !su)
+                if (wallNorth && !wallSouth)
                 {
                     type = 6;
                     return;
                 }
-                else if (!nu && su)
+                else if (!wallNorth && wallSouth)
                 {
                     type = 3;
                     return;
                 }
-                else if (nu && su)
+                else if (wallNorth && wallSouth)
                 {
                     type = 2;
                     return;
@@ -115,17 +115,17 @@ namespace EverCrawl
             }
             else if (tilePos == 4)
             {
-                if (nu && !su)
+                if (wallNorth && !wallSouth)
                 {
                     type = 7;
                     return;
                 }
-                else if (!nu && su)
+                else if (!wallNorth && wallSouth)
                 {
                     type = 3;
                     return;
                 }
-                else if (nu && su)
+                else if (wallNorth && wallSouth)
                 {
                     type = 2;
                     return;
@@ -138,17 +138,17 @@ namespace EverCrawl
             }
             else
             {
-                if(nu && !su)
+                if(wallNorth && !wallSouth)
                 {
                     type = 1;
                     return;
                 }
-                else if(!nu & su)
+                else if(!wallNorth & wallSouth)
                 {
                     type = 3;
                     return;
                 }
-                else if (nu && su)
+                else if (wallNorth && wallSouth)
                 {
                     type = 2;
                     return;

@@ -298,9 +298,9 @@ namespace EverCrawl
             if (shooting) {
                 // The beam is drawn at depth 0 on the wizard's tile with frame row 0, and with row
                 // 1 on every tile to the south.
-                ray.DrawFrame(batch, currentTile.getPos(), 0f, 32, 32, 255, 0);
+                ray.DrawFrame(batch, currentTile.getPos(), 0f, Game1.tileSize, Game1.tileSize, 255, 0);
                 foreach(Tile t in currentTile.getTilesInDirection("S")) {
-                    ray.DrawFrame(batch, t.getPos(), 0f, 32, 32, 255, 1);
+                    ray.DrawFrame(batch, t.getPos(), 0f, Game1.tileSize, Game1.tileSize, 255, 1);
                 }
             }
 
@@ -374,14 +374,14 @@ namespace EverCrawl
                 {
                     // Comparing column positions picks NE when the player is to the right, NW when
                     // to the left and N when aligned.
-                    int ptz = currentTile.parent.parent.getPlayerPosition();
-                    int mtz = currentTile.getPosition();
+                    int playerColumn = currentTile.parent.parent.getPlayerPosition();
+                    int wizardColumn = currentTile.getPosition();
                     string dirA = "", dirB = "";
-                    if (ptz > mtz)
+                    if (playerColumn > wizardColumn)
                     {
                         dirA = "NE";
                     }
-                    else if (ptz < mtz)
+                    else if (playerColumn < wizardColumn)
                     {
                         dirA = "NW";
                     }
