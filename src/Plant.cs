@@ -43,13 +43,13 @@ namespace EverCrawl
             state = "WAITING";
             spr = new AniSprite(Vector2.Zero, game.utils.spriteManager.getTexture("ENEMIES"));
 
-            Texture2D atkSprteTexture = game.utils.spriteManager.getTexture("PLANT_ATTACK");
-            atk1 = new AniSprite(Vector2.Zero, atkSprteTexture);
-            atk2 = new AniSprite(Vector2.Zero, atkSprteTexture);
-            atk3 = new AniSprite(Vector2.Zero, atkSprteTexture);
+            Texture2D attackTexture = game.utils.spriteManager.getTexture("PLANT_ATTACK");
+            atk1 = new AniSprite(Vector2.Zero, attackTexture);
+            atk2 = new AniSprite(Vector2.Zero, attackTexture);
+            atk3 = new AniSprite(Vector2.Zero, attackTexture);
             // There are four separate sprites so that each tile's spike animates on its own
             // timing.
-            atk4 = new AniSprite(Vector2.Zero, atkSprteTexture);
+            atk4 = new AniSprite(Vector2.Zero, attackTexture);
 
             pos = currentTile.getPos();
             shooting = false;
