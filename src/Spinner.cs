@@ -28,8 +28,8 @@ namespace EverCrawl
 
         int speed;
 
-        bool decelarating;
-        float decelarateCounter;
+        bool decelerating;
+        float decelerateCounter;
         float deceleration;
         bool check;
 
@@ -51,13 +51,13 @@ namespace EverCrawl
 
             this.resultDelay = 0;
 
-            this.decelarating = false;
+            this.decelerating = false;
 
             this.speed = 14;
 
             // Number of full-speed updates, from 80 to 99, before slowing begins, so each spin
             // lasts a different time.
-            this.decelarateCounter = game.utils.rand.Next(80, 100);
+            this.decelerateCounter = game.utils.rand.Next(80, 100);
 
             deceleration = 0.2f;
 
@@ -105,28 +105,28 @@ namespace EverCrawl
                 {
                     spinner.UpdateFrame(elapsed, true, 2, speed);
 
-                    if (!decelarating)
+                    if (!decelerating)
                     {
-                        if(decelarateCounter <= 0)
+                        if(decelerateCounter <= 0)
                         {
-                            decelarating = true;
-                            decelarateCounter = 1;
+                            decelerating = true;
+                            decelerateCounter = 1;
                         }
                         else
                         {
-                            decelarateCounter -= 1.0f;
+                            decelerateCounter -= 1.0f;
                         }
                     }
                     else
                     {
-                        if (decelarateCounter <= 0)
+                        if (decelerateCounter <= 0)
                         {
                             speed -= 1;
-                            decelarateCounter = 1;
+                            decelerateCounter = 1;
                         }
                         else
                         {
-                            decelarateCounter -= deceleration;
+                            decelerateCounter -= deceleration;
                         }
                     }
                 }
