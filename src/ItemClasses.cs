@@ -354,7 +354,7 @@ namespace EverCrawl
             {
                 return 2;
             }
-            public string getuName()
+            public string getUnlockName()
             {
                 return name;
             }

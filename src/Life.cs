@@ -13,7 +13,7 @@ namespace EverCrawl
         List<HP> healthPoints;
 
         Vector2 drawPos;
-        bool Player;
+        bool isPlayer;
         // Ailments
         int poisonAilment;
         int blindAilment;
@@ -22,7 +22,7 @@ namespace EverCrawl
         Game1 game;
 
         // Creates a life bar of size 'max', and fills it with 'startHP' half points
-        public Life(int max, int startHP, Game1 game, bool Player = false, bool immortal = false)
+        public Life(int max, int startHP, Game1 game, bool isPlayer = false, bool immortal = false)
         {
             this.game = game;
             this.max = max;
@@ -30,7 +30,7 @@ namespace EverCrawl
             this.poisonAilment = 0;
             this.blindAilment = 0;
             this.confuseAilment = 0;
-            this.Player = Player;
+            this.isPlayer = isPlayer;
             this.immortal = immortal;
             addLife(startHP);
         }
@@ -68,8 +68,7 @@ namespace EverCrawl
             {
                 for(int i = 0; i < max/2; i++)
                 {
-                    int j = i;
-                    batch.Draw(sheet, new Vector2(9 + j * 12, 4), new Rectangle(22, 128, 11, 13), Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.61f);
+                    batch.Draw(sheet, new Vector2(9 + i * 12, 4), new Rectangle(22, 128, 11, 13), Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.61f);
                 }
             }
             // If it's odd (max is the odd value)
@@ -79,14 +78,11 @@ namespace EverCrawl
                 // outlines and the half outline at slot 2; max 1 draws only the half outline, at
                 // slot 0.
                 int n = max / 2;
-                int J = 0;
                 for (int i = 0; i < n; i++)
                 {
-                    J = i;
-                    batch.Draw(sheet, new Vector2(9 + J * 12, 4), new Rectangle(22, 128, 11, 13), Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.61f);
+                    batch.Draw(sheet, new Vector2(9 + i * 12, 4), new Rectangle(22, 128, 11, 13), Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.61f);
                 }
-                J = n;
-                batch.Draw(sheet, new Vector2(9 + J * 12, 4), new Rectangle(66, 128, 11, 13), Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.61f);
+                batch.Draw(sheet, new Vector2(9 + n * 12, 4), new Rectangle(66, 128, 11, 13), Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.61f);
             }
             if (poisonAilment > 0)
             {
@@ -159,7 +155,7 @@ namespace EverCrawl
                     if (curHP.getArmored() && !critical)
                     {
                         curHP.setArmored(false);
-                        if (Player)
+                        if (isPlayer)
                         {
                             int idx = healthPoints.IndexOf(curHP);
                             game.utils.effectManager.addEffectHUD("ARMOR_LOSS", new Vector2(8 +(idx*12),4), 0.5f);
@@ -176,7 +172,7 @@ namespace EverCrawl
                         // If it is a half life
                         if (!healthPoints[healthPoints.Count - 1].isfull())
                         {
-                            if (Player)
+                            if (isPlayer)
                             {
                                 int idx = healthPoints.IndexOf(curHP);
                                 // rightOnlyDone means an earlier step in this call halved this
@@ -198,7 +194,7 @@ namespace EverCrawl
                         else
                         {
                             healthPoints[healthPoints.Count - 1].setHalf();
-                            if (Player)
+                            if (isPlayer)
                             {
                                 // The right-half effect is held back while more damage follows in
                                 // this call, so one heart losing both halves shows a single
@@ -242,7 +238,7 @@ namespace EverCrawl
             {
                 int i = game.utils.rand.Next(0, validHPs.Count);
                 validHPs[i].setArmored(true);
-                if (Player)
+                if (isPlayer)
                 {
                     int idx = healthPoints.IndexOf(validHPs[i]);
                     game.utils.effectManager.addEffectHUD("ARMOR_GAIN", new Vector2(8 + (idx * 12), 4), 0.5f);
@@ -483,7 +479,7 @@ namespace EverCrawl
                             healthPoints[j].setArmored(true);
                             // The effect is only for the player's bar, and the break ends the
                             // search after one heart in both branches.
-                            if (!Player) // If this life object is an enemy, we are already done
+                            if (!isPlayer) // If this life object is an enemy, we are already done
                             {
                                  break;
                             }
@@ -515,7 +511,7 @@ namespace EverCrawl
                     if (!healthPoints[healthPoints.Count - 1].isfull())
                     {
                         healthPoints[healthPoints.Count - 1].setFull();
-                        if (Player)
+                        if (isPlayer)
                         {
                             int idx = healthPoints.IndexOf(healthPoints[healthPoints.Count - 1]);
                             // After a new half heart has been added with its effect held back,
@@ -535,7 +531,7 @@ namespace EverCrawl
                     {
                         HP newHP = new HP();
                         healthPoints.Add(newHP);
-                        if (Player)
+                        if (isPlayer)
                         {
                             // A new half heart shows its left-half effect only when it is the last
                             // point added in this call; otherwise the effect waits until the heart
@@ -557,7 +553,7 @@ namespace EverCrawl
                 {
                     HP newHP = new HP();
                     healthPoints.Add(newHP);
-                    if(Player && i == amount - 1)
+                    if(isPlayer && i == amount - 1)
                     {
                         int idx = healthPoints.IndexOf(newHP);
                         game.utils.effectManager.addEffectHUD("HP_GAIN_LEFT", new Vector2(8 + (idx * 12), 4), 0.5f);

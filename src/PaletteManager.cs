@@ -193,7 +193,7 @@ namespace EverCrawl
                 return 1;
             }
 
-            public string getuName()
+            public string getUnlockName()
             {
                 return name + " palette";
             }

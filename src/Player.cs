@@ -77,8 +77,8 @@ namespace EverCrawl
         public int freehits;
         protected float jumpSpeed;
         protected float zoffset;
-        public bool adres;
-        private bool ressing;
+        public bool adRevived;
+        private bool reviving;
         private AlertButton alertButton;
         private int blockChance;
         private int blocking;
@@ -147,8 +147,8 @@ namespace EverCrawl
             pick = null;
             shop = null;
             queueInput = 0;
-            adres = false;
-            ressing = false;
+            adRevived = false;
+            reviving = false;
             blocking = 0;
 
             //Handle tutorial
@@ -372,12 +372,12 @@ namespace EverCrawl
                         // Bar result 0 is a fumble. Any other result is the lance's power. A
                         // perfect result of 3 also halves the cooldown, for example 6 becomes 3.
                         int perfect = bar.getResult();
-                        if (playerClass == 3)
+                        if (playerClass == PlayerClasses.LANCER)
                         {
                             if (bar.getResult() == 0)
                             {
                                 //Miss!
-                                skillCooldown = skillCooldownVal / 1;
+                                skillCooldown = skillCooldownVal;
                                 game.utils.effectManager.addTextEffect("fumbled", new Vector2(pos.X - 4, pos.Y - 22), currentTile.getRowDepth() - .01f);
                                 game.utils.snd.playSnd("miss");
                                 bar = null;
@@ -385,7 +385,7 @@ namespace EverCrawl
                             }
                             else
                             {
-                                skillCooldown = skillCooldownVal / 1;
+                                skillCooldown = skillCooldownVal;
                                 Vector2 projTarget = currentTile.getEndTile("N").getPos();
                                 projTarget = new Vector2(projTarget.X, projTarget.Y - 32);
                                 // The lance flies straight north, one tile past the end of the
@@ -405,7 +405,7 @@ namespace EverCrawl
                                 state = "PROJECTILE";
                             }
                         }
-                        else if (playerClass == 0)
+                        else if (playerClass == PlayerClasses.FIGHTER)
                         {
                             if (bar.getResult() == 0)
                             {
@@ -442,16 +442,16 @@ namespace EverCrawl
                     }
                     else if (spin.getDone())
                     {
-                        if (playerClass == 2)
+                        if (playerClass == PlayerClasses.BERSERKER)
                         {
-                            // For the Cleric the spin result becomes automatic attacks, which the
+                            // For the berserker the spin result becomes automatic attacks, which the
                             // in-combat IDLE branch fires every 15 ticks.
                             freehits = spin.getResult();
                             skillCooldown = skillCooldownVal;
                             state = "IDLE";
                             spin = null;
                         }
-                        else if (playerClass == 4)
+                        else if (playerClass == PlayerClasses.THIEF)
                         {
                             attack = 20;
                             target = game.dungeon.getAdversary();
@@ -459,7 +459,7 @@ namespace EverCrawl
                             game.utils.snd.playSnd("player_thief_skill");
                             skillCooldown = skillCooldownVal;
                         }
-                        else if (playerClass == 6)
+                        else if (playerClass == PlayerClasses.HEALER)
                         {
                             freehits = spin.getResult();
                             state = "HEALERSKILL";
@@ -720,8 +720,8 @@ namespace EverCrawl
                         }
                     }
                     // Frame 15 is where the grave sprite gives way to the hero in draw. The
-                    // ressing flag makes the life, effects and jump happen only once.
-                    if (res.getFrame() == 15 && ressing == false)
+                    // reviving flag makes the life, effects and jump happen only once.
+                    if (res.getFrame() == 15 && reviving == false)
                     {
                         game.utils.screenshake = 5;
                         // The revive restores 2 life.
@@ -734,10 +734,10 @@ namespace EverCrawl
                         { //Did not elevate, remove the item
                             item = null;
                         }
-                        ressing = true;
+                        reviving = true;
                         jump();
                     }
-                    else if (ressing)
+                    else if (reviving)
                     {
                         jumpUpdate();
                         // The jump ends when zoffset returns to 0. Only then are the revive fields
@@ -752,7 +752,7 @@ namespace EverCrawl
                                 game.utils.snd.triggerBGM(game.utils.snd.getTrack(game.dungeon.biome), true);
                             }
                             game.dungeon.setLoopstage("SAMETILE_1"); //Trigger same tile interactions
-                            ressing = false;
+                            reviving = false;
                             resHeight = 0;
                             res.Reset();
                             resSpeed = 5;
@@ -1110,12 +1110,12 @@ namespace EverCrawl
 
         public bool damage(int damage)
         {
-            bool ded = life.damage(damage, false);
-            if (ded)
+            bool dead = life.damage(damage, false);
+            if (dead)
             {
                 die();
             }
-            return ded;
+            return dead;
         }
 
         public bool damage(int damageVal, bool critical, Player player = null)
@@ -1159,13 +1159,13 @@ namespace EverCrawl
                     // Reset here, before any early return below, so the next attack can try for a
                     // parry again.
                     blocking = 0;
-                    bool ded = life.damage(damage, critical);
-                    if (ded)
+                    bool dead = life.damage(damage, critical);
+                    if (dead)
                     {
                         die();
                         // On death the ailment is not applied and no hit effects play, because
                         // die() has already changed the state.
-                        return ded;
+                        return dead;
                     }
                     if (damage > 0)
                     {
@@ -1194,7 +1194,7 @@ namespace EverCrawl
                                 game.utils.effectManager.addTextEffect("poisoned", new Vector2(pos.X - 7, pos.Y - 22), currentTile.getRowDepth() - .01f);
                                 // A new poison returns here, so the shared return further down is
                                 // skipped; the value is the same false.
-                                return ded;
+                                return dead;
                             }
                         }
                         else if (ailment == 1)
@@ -1206,7 +1206,7 @@ namespace EverCrawl
                                 game.utils.snd.playSnd("slime_move");
                                 game.utils.effectManager.addEffect("INK", new Vector2(drawPos.X + 8, drawPos.Y + 8), currentTile.getRowDepth() - .01f);
                                 game.utils.effectManager.addTextEffect("blind", new Vector2(pos.X - 0, pos.Y - 18), currentTile.getRowDepth() - .01f);
-                                return ded;
+                                return dead;
                             }
                         }
                         else if (ailment == 3)
@@ -1221,7 +1221,7 @@ namespace EverCrawl
                             }
                         }
                     }
-                    return ded;
+                    return dead;
                 }
                 else
                 {
@@ -1514,7 +1514,7 @@ namespace EverCrawl
                     game.utils.snd.playSnd("player_cant_skill", "REPLACE");
                 }
             }
-            else if (playerClass == PlayerClasses.CLERIC)
+            else if (playerClass == PlayerClasses.BERSERKER)
             {
                 if (inCombat)
                 {
@@ -1974,10 +1974,10 @@ namespace EverCrawl
                 }
                 else
                 {
-                    Type et = e.GetType();
+                    Type entityType = e.GetType();
                     // Items stack only when both are stackable and of the same runtime type. Keys
                     // never stack, so a second key becomes a pickup offer.
-                    if (((Pickable)e).isStackable() && item.isStackable() && et.Equals(item.GetType()) && et != typeof(Key))
+                    if (((Pickable)e).isStackable() && item.isStackable() && entityType.Equals(item.GetType()) && entityType != typeof(Key))
                     {
                         //Both are stackable items and are the same type
                         game.utils.effectManager.addEffectHUD("ITEM_GAIN", new Vector2(124, 4), .5f);

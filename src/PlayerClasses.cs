@@ -13,7 +13,7 @@ namespace EverCrawl
     {
         public const int FIGHTER = 0;
         public const int ARCHER = 1;
-        public const int CLERIC = 2;
+        public const int BERSERKER = 2;
         public const int LANCER = 3;
         public const int THIEF = 4;
         public const int KNIGHT = 5;
@@ -258,10 +258,10 @@ namespace EverCrawl
             string[] charSpecs = progress.Split('|');
             foreach (string s in charSpecs)
             {
-                string[] spr = s.Split('/');
-                int ID = int.Parse(spr[0]);
-                string bought = spr[1];
-                int star = int.Parse(spr[2]);
+                string[] fields = s.Split('/');
+                int ID = int.Parse(fields[0]);
+                string bought = fields[1];
+                int star = int.Parse(fields[2]);
                 foreach (KeyValuePair<int, PlayerClass> kvp in classes)
                 {
                     if (kvp.Value.ID == ID)
@@ -447,7 +447,7 @@ namespace EverCrawl
                 return 0;
             }
 
-            public string getuName()
+            public string getUnlockName()
             {
                 return name + " class";
             }

@@ -383,7 +383,7 @@ namespace EverCrawl
                                     // A rewarded-ad revive is offered only after a death, only if
                                     // this player has not already revived, and only when an ad is
                                     // loaded.
-                                    if (!player.adres && AdManager.isRewardedLoaded() && game.utils.gamestate == "DEAD")
+                                    if (!player.adRevived && AdManager.isRewardedLoaded() && game.utils.gamestate == "DEAD")
                                     {
                                         adresChance = true;
                                     }
@@ -450,7 +450,7 @@ namespace EverCrawl
                             {
                                 game.profileGold += game.utils.coins;
                                 game.utils.storage.save();
-                                if (!player.adres && AdManager.isRewardedLoaded() && game.utils.gamestate == "DEAD")
+                                if (!player.adRevived && AdManager.isRewardedLoaded() && game.utils.gamestate == "DEAD")
                                 {
                                     adresChance = true;
                                 }
@@ -1109,14 +1109,14 @@ namespace EverCrawl
                                 {
                                     batch.Draw(interfaceSheet, new Vector2(48, 77), new Rectangle(0, 291, 84, 59), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.05f);
                                     unlockSpr.DrawFrame(batch, new Vector2(66, 80), 0.05f, 48, 48, 255, unlock.getRelativeID());
-                                    f.setTxt(unlock.getuName());
+                                    f.setTxt(unlock.getUnlockName());
                                     f.Draw(batch, new Vector2(90 - (f.getTxtMeasure(game.utils.largeFont).X / 2), 144), game.utils.largeFont, 0.05f);
                                     f.setTxt(unlock.getDescription());
                                     f.Draw(batch, new Vector2(90 - (f.getTxtMeasure(game.utils.standardFont).X / 2), 164), game.utils.standardFont, 0.05f);
                                 }
                                 else if (unlock.getType() == 1)
                                 {
-                                    f.setTxt(unlock.getuName());
+                                    f.setTxt(unlock.getUnlockName());
                                     f.Draw(batch, new Vector2(90 - (f.getTxtMeasure(game.utils.largeFont).X / 2), 114), game.utils.largeFont, 0.05f);
                                     f.setTxt(unlock.getDescription());
                                     f.Draw(batch, new Vector2(90 - (f.getTxtMeasure(game.utils.standardFont).X / 2), 134), game.utils.standardFont, 0.05f);
@@ -1125,7 +1125,7 @@ namespace EverCrawl
                                 {
                                     batch.Draw(interfaceSheet, new Vector2(48, 77), new Rectangle(0, 291, 84, 59), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.05f);
                                     unlockSprItem.DrawFrame(batch, new Vector2(72, 96), 0.05f, 32, 32, 255, ((ItemClasses.ItemClass)unlock).sprite);
-                                    f.setTxt(unlock.getuName());
+                                    f.setTxt(unlock.getUnlockName());
                                     f.Draw(batch, new Vector2(90 - (f.getTxtMeasure(game.utils.largeFont).X / 2), 144), game.utils.largeFont, 0.05f);
                                     f.setTxt(unlock.getDescription());
                                     f.Draw(batch, new Vector2(90 - (f.getTxtMeasure(game.utils.standardFont).X / 2), 164), game.utils.standardFont, 0.05f);
@@ -1206,13 +1206,13 @@ namespace EverCrawl
 
         /// <summary>
         /// A revive puts the run back in GAME with the player shown and held for 100 frames. It
-        /// also resets the tally and saves. adres stops a second revive offer in the same run.
+        /// also resets the tally and saves. adRevived stops a second revive offer in the same run.
         /// </summary>
         public void adRes()
         {
             player.setState("ADRES");
             player.show();
-            player.adres = true;
+            player.adRevived = true;
             player.wait(100);
             adresChance = false;
             game.utils.gamestate = "GAME";

@@ -7,7 +7,7 @@ namespace EverCrawl
     {
         void unlock();
         int getType();
-        string getuName();
+        string getUnlockName();
         string getDescription();
         int getRelativeID();
         void relock();

@@ -112,7 +112,7 @@ namespace Game.Tests
 
                 s.tap(140, 273);
                 Assert.True(s.until(() => s.utils.gamestate == "GAME"));
-                Assert.True(player.adres);
+                Assert.True(player.adRevived);
                 Assert.True(s.until(() => player.getState() == "IDLE", 600));
                 Assert.False(player.isDead());
                 Assert.Equal(0, s.game.profileGold);
