@@ -32,7 +32,7 @@ namespace EverCrawl {
                 // Initialization runs before every load request, not once.
                 MobileAds.Initialize(Microsoft.Xna.Framework.Game.Activity);
                 var adRequest = new AdRequest.Builder().Build();
-                InterstitialAd.Load(Microsoft.Xna.Framework.Game.Activity, interstitialAdID, adRequest, new InterstitialCallbackinherit());
+                InterstitialAd.Load(Microsoft.Xna.Framework.Game.Activity, interstitialAdID, adRequest, new InterstitialLoadCallback());
             }
         }
         public static void showInterstitialAd()
@@ -67,7 +67,7 @@ namespace EverCrawl {
             {
                 MobileAds.Initialize(Microsoft.Xna.Framework.Game.Activity);
                 var adRequest = new AdRequest.Builder().Build();
-                RewardedAd.Load(Microsoft.Xna.Framework.Game.Activity, AdManager.rewardedAdID, adRequest, new RewardedCallbackinherit());
+                RewardedAd.Load(Microsoft.Xna.Framework.Game.Activity, AdManager.rewardedAdID, adRequest, new RewardedLoadCallback());
             }
         }
         /// <summary>
@@ -151,7 +151,7 @@ namespace EverCrawl {
             AdManager.requestNewRewarded();
         }
     }
-    public class RewardedCallbackinherit : RewardedCallback
+    public class RewardedLoadCallback : RewardedCallback
     {
         public override void OnAdLoaded(RewardedAd rewardedAd)
         {            
@@ -178,7 +178,7 @@ namespace EverCrawl {
             AdManager.requestNewInterstitial();
         }
     }
-    public class InterstitialCallbackinherit : InterstitialCallback
+    public class InterstitialLoadCallback : InterstitialCallback
     {
         public override void OnAdLoaded(Android.Gms.Ads.Interstitial.InterstitialAd interstitialAd)
         {

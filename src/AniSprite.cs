@@ -24,7 +24,7 @@ namespace EverCrawl
         Rectangle sourcerect;
         bool keepFrameOnRowChange;
         int Row;
-        int bla;
+        int cycleAdvances;
         bool done;
         bool loop;
         int width, height;
@@ -65,7 +65,7 @@ namespace EverCrawl
             if (this.framecount != framecount)
             {
                 Frame = 0;
-                bla = 0;
+                cycleAdvances = 0;
             }
 
             this.loop = loop;
@@ -88,7 +88,7 @@ namespace EverCrawl
                     // test is strict, so exactly TimePerFrame is not yet enough.
                     if (TotalElapsed > TimePerFrame)
                     {
-                        bla++;
+                        cycleAdvances++;
                         Frame++;
                         Frame = Frame % framecount;
                         TotalElapsed -= TimePerFrame;
@@ -96,13 +96,13 @@ namespace EverCrawl
                 }
                 else { loopDelayCountDown--; }
 
-                // bla counts advances in the current cycle. When it reaches framecount, one full
+                // cycleAdvances counts advances in the current cycle. When it reaches framecount, one full
                 // cycle is done: done is set for this call only, loopCount grows and the delay
                 // starts.
-                if (bla == framecount)
+                if (cycleAdvances == framecount)
                 {
                     done = true;
-                    bla = 0;
+                    cycleAdvances = 0;
                     loopCount++;
                     loopDelayCountDown = loopDelay;
                 }
@@ -119,7 +119,7 @@ namespace EverCrawl
                 {
                     if (TotalElapsed > TimePerFrame)
                     {
-                        bla++;
+                        cycleAdvances++;
                         Frame++;
                         Frame = Frame % framecount;
                         TotalElapsed -= TimePerFrame;
@@ -222,7 +222,7 @@ namespace EverCrawl
             Vector2 screenPos_ = new Vector2((float)System.Math.Round(screenPos.X, 1), (float)System.Math.Round(screenPos.Y, 1));
 
             // trans replaces the color's alpha, from 0 to 255.
-            batch.Draw(SpriteSheet, screenPos_, sourcerect, new Microsoft.Xna.Framework.Color((int)color.R, (int)color.G, (int)color.B, trans), angle, org, 1f, effect, depth);
+            batch.Draw(SpriteSheet, screenPos_, sourcerect, new Microsoft.Xna.Framework.Color(color.R, color.G, color.B, trans), angle, org, 1f, effect, depth);
         }
 
         public void DrawFrameTiles(SpriteBatch batch, Vector2 screenPos, float depth, int width, int height, int horizontalTiles, int VerticalTiles)
@@ -250,7 +250,7 @@ namespace EverCrawl
         {
             Frame = 0;
             TotalElapsed = 0;
-            bla = 0;
+            cycleAdvances = 0;
             done = false;
             loopCount = 0;
         }
@@ -353,7 +353,7 @@ namespace EverCrawl
         }
 
         #region IDisposable Support
-        private bool disposedValue = false; // So wie Downgedetecteter Aufrufe umgehen
+        private bool disposedValue = false; // To detect redundant calls
 
         protected virtual void Dispose(bool disposing)
         {

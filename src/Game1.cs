@@ -370,18 +370,18 @@ namespace EverCrawl
             // Each palette entry is split into 0–1 float channels for the shader, e.g. R = 51
             // gives 51 / 255 = 0.2. Only entries 0–3 are read, so the active palette must hold at
             // least four colours.
-            colorizer.Parameters["colorA_r"].SetValue(((float)pal[0].R / 255f));
-            colorizer.Parameters["colorA_g"].SetValue(((float)pal[0].G / 255f));
-            colorizer.Parameters["colorA_b"].SetValue(((float)pal[0].B / 255f));
-            colorizer.Parameters["colorB_r"].SetValue(((float)pal[1].R / 255f));
-            colorizer.Parameters["colorB_g"].SetValue(((float)pal[1].G / 255f));
-            colorizer.Parameters["colorB_b"].SetValue(((float)pal[1].B / 255f));
-            colorizer.Parameters["colorC_r"].SetValue(((float)pal[2].R / 255f));
-            colorizer.Parameters["colorC_g"].SetValue(((float)pal[2].G / 255f));
-            colorizer.Parameters["colorC_b"].SetValue(((float)pal[2].B / 255f));
-            colorizer.Parameters["colorD_r"].SetValue(((float)pal[3].R / 255f));
-            colorizer.Parameters["colorD_g"].SetValue(((float)pal[3].G / 255f));
-            colorizer.Parameters["colorD_b"].SetValue(((float)pal[3].B / 255f));
+            colorizer.Parameters["colorA_r"].SetValue(pal[0].R / 255f);
+            colorizer.Parameters["colorA_g"].SetValue(pal[0].G / 255f);
+            colorizer.Parameters["colorA_b"].SetValue(pal[0].B / 255f);
+            colorizer.Parameters["colorB_r"].SetValue(pal[1].R / 255f);
+            colorizer.Parameters["colorB_g"].SetValue(pal[1].G / 255f);
+            colorizer.Parameters["colorB_b"].SetValue(pal[1].B / 255f);
+            colorizer.Parameters["colorC_r"].SetValue(pal[2].R / 255f);
+            colorizer.Parameters["colorC_g"].SetValue(pal[2].G / 255f);
+            colorizer.Parameters["colorC_b"].SetValue(pal[2].B / 255f);
+            colorizer.Parameters["colorD_r"].SetValue(pal[3].R / 255f);
+            colorizer.Parameters["colorD_g"].SetValue(pal[3].G / 255f);
+            colorizer.Parameters["colorD_b"].SetValue(pal[3].B / 255f);
 
             // Everything below is drawn in the first palette colour, so the edges around gamespace
             // match the recoloured background once the colorizer runs.
@@ -486,17 +486,14 @@ namespace EverCrawl
 
         /// <summary>
         /// Scales game pixels by the integer scale only; the translation and rotation terms are
-        /// identity. Viewport width and height are read but unused.
+        /// identity.
         /// </summary>
         public Matrix getTransform()
         {
-            int dw = GraphicsDevice.Viewport.Width;
-            int dh = GraphicsDevice.Viewport.Height;
-            Matrix ts =
+            return
             Matrix.Identity *
             Matrix.CreateTranslation(0, 0, 0) * Matrix.CreateRotationZ(0) * Matrix.CreateScale(new Vector3(utils.scale, utils.scale, 1)) * 
             Matrix.CreateTranslation(new Vector3(0, 0, 0));
-            return ts;
         }
 
         private void updateScreenShake()

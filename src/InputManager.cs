@@ -321,9 +321,9 @@ namespace EverCrawl
 
                     // Reads a fresh snapshot, not tc, so releases that happened after updateState
                     // are seen.
-                    TouchCollection tcc = TouchPanel.GetState();
+                    TouchCollection freshTouches = TouchPanel.GetState();
 
-                    foreach (TouchLocation tl in tcc)
+                    foreach (TouchLocation tl in freshTouches)
                     {
                         if(touchButton.Value.touchLocationID == tl.Id)
                         {
@@ -357,9 +357,9 @@ namespace EverCrawl
         /// </summary>
         public void trashButtons()
         {
-            foreach(KeyValuePair<string, TouchButton> tb in buttons)
+            foreach(KeyValuePair<string, TouchButton> touchButton in buttons)
             {
-                tb.Value.trigger();
+                touchButton.Value.trigger();
             }
         }
 

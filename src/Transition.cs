@@ -200,15 +200,15 @@ namespace EverCrawl
          * */
         public bool allDone()
         {
-            bool tempDone = true;
+            bool allChunksDone = true;
             foreach (TransitionChunk t in chunks)
             {
                 if (!t.getDone())
                 {
-                    tempDone = false;
+                    allChunksDone = false;
                 }
             }
-            return tempDone;
+            return allChunksDone;
         }
         /// <summary>
         /// A single cell. Each finished animation flips its on flag, so between sweeps it switches

@@ -39,11 +39,11 @@ namespace EverCrawl
 
         private Menu menu;
 
-        private bool adresChance;
+        private bool adReviveChance;
 
         public string IAPMessage;
 
-        private TutorialMesage tut;
+        private TutorialMessage tut;
 
         private Game1 game;
 
@@ -76,7 +76,7 @@ namespace EverCrawl
             maxed = false;
             isCombatAlert = false;
             menu = new Menu(game);
-            adresChance = false;
+            adReviveChance = false;
             IAPMessage = "";
         }
 
@@ -385,7 +385,7 @@ namespace EverCrawl
                                     // loaded.
                                     if (!player.adRevived && AdManager.isRewardedLoaded() && game.utils.gamestate == "DEAD")
                                     {
-                                        adresChance = true;
+                                        adReviveChance = true;
                                     }
                                     scorestate++;
                                 }
@@ -452,25 +452,25 @@ namespace EverCrawl
                                 game.utils.storage.save();
                                 if (!player.adRevived && AdManager.isRewardedLoaded() && game.utils.gamestate == "DEAD")
                                 {
-                                    adresChance = true;
+                                    adReviveChance = true;
                                 }
                             }
                             else
                             {
-                                adresChance = false;
+                                adReviveChance = false;
                             }
                             scorestate++;
                         }
                     }
                     else if (scorestate == 6)
                     {
-                        if (adresChance)
+                        if (adReviveChance)
                         {
                             // rewardedAward is raised outside this class once the ad has paid out.
                             // It is cleared right after reviving so one ad grants one revive.
                             if (AdManager.rewardedAward)
                             {
-                                adRes();
+                                adRevive();
                                 AdManager.rewardedAward = false;
                             }
                             if (game.utils.input.checkInput("RESTARTB"))
@@ -911,7 +911,7 @@ namespace EverCrawl
                 {
                     if (scorestate > 5)
                     {
-                        if (adresChance)
+                        if (adReviveChance)
                         {
                             if (game.utils.input.checkInput("RESTARTB", true))
                                 batch.Draw(interfaceSheet, new Vector2(19, 252), new Rectangle(180, 191, 42, 42), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.05f);
@@ -1194,7 +1194,7 @@ namespace EverCrawl
 
 			crownPos = Vector2.Zero;
 
-            adresChance = false;
+            adReviveChance = false;
             maxed = false;
         }
 
@@ -1208,13 +1208,13 @@ namespace EverCrawl
         /// A revive puts the run back in GAME with the player shown and held for 100 frames. It
         /// also resets the tally and saves. adRevived stops a second revive offer in the same run.
         /// </summary>
-        public void adRes()
+        public void adRevive()
         {
             player.setState("ADRES");
             player.show();
             player.adRevived = true;
             player.wait(100);
-            adresChance = false;
+            adReviveChance = false;
             game.utils.gamestate = "GAME";
             fading = false;
             fade.Reset();
@@ -1223,7 +1223,7 @@ namespace EverCrawl
             // The coins banked at the end of the tally are taken back out here, since the run
             // continues and will bank them again when it ends.
             game.profileGold -= game.utils.coins;
-            adresChance = false;
+            adReviveChance = false;
             scorestate = 0;
             currentProgress = 0;
             game.utils.storage.save();
@@ -1267,7 +1267,7 @@ namespace EverCrawl
 		/// </summary>
 		public void openTutorial(string title, string message, string type)
 		{
-			tut = new TutorialMesage(game, title, message, type);
+			tut = new TutorialMessage(game, title, message, type);
 			game.utils.snd.playSnd("rwtw");
 			game.utils.snd.pauseBGM();
 			player.hold = true;
@@ -1293,7 +1293,7 @@ namespace EverCrawl
 		/// This is a modal tutorial pop-up closed by holding a touch. "ANYWHERE" only closes it,
 		/// while "END" also sends the game to the main screen.
 		/// </summary>
-		private class TutorialMesage
+		private class TutorialMessage
 		{
 			private string title;
 			private string message;
@@ -1302,7 +1302,7 @@ namespace EverCrawl
 			private int holdclose;
 			private Game1 game;
 
-			public TutorialMesage (Game1 game, string title, string message, string type)
+			public TutorialMessage (Game1 game, string title, string message, string type)
 			{
 				this.title = title;
 				this.message = message;
