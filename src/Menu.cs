@@ -803,39 +803,39 @@ namespace EverCrawl
             {
                 // A three-row carousel: previous, current and next, at y 174/188/202. The
                 // neighbours are drawn only when they exist.
-                int old = 174;
+                int top = 174;
                 game.utils.playerClasses.draw(batch, f, interfaceSheet);
                 if (game.utils.playerClasses.active > 0)
                 {
                     f.setTxt(game.utils.playerClasses.classes[game.utils.playerClasses.active - 1].getName());
-                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, old), game.utils.largeFont_off);
+                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, top), game.utils.largeFont_off);
                 }
                 // Requires classes to be non-empty with active in range, otherwise indexing fails.
                 f.setTxt(game.utils.playerClasses.classes[game.utils.playerClasses.active].getName());
-                f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, old + 14), game.utils.largeFont);
+                f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, top + 14), game.utils.largeFont);
 
                 if (game.utils.playerClasses.active < game.utils.playerClasses.classes.Count - 1)
                 {
                     f.setTxt(game.utils.playerClasses.classes[game.utils.playerClasses.active + 1].getName());
-                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, old + 28), game.utils.largeFont_off);
+                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, top + 28), game.utils.largeFont_off);
                 }
             }
             else if (menuState == "ITEMS")
             {
-                int old = 174;
+                int top = 174;
                 game.utils.itemClasses.draw(batch, f, interfaceSheet);
                 if (game.utils.itemClasses.active > 0)
                 {
                     f.setTxt(game.utils.itemClasses.classes[game.utils.itemClasses.active - 1].getName());
-                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, old), game.utils.largeFont_off);
+                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, top), game.utils.largeFont_off);
                 }
                 f.setTxt(game.utils.itemClasses.classes[game.utils.itemClasses.active].getName());
-                f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, old + 14), game.utils.largeFont);
+                f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, top + 14), game.utils.largeFont);
 
                 if (game.utils.itemClasses.active < game.utils.itemClasses.classes.Count - 1)
                 {
                     f.setTxt(game.utils.itemClasses.classes[game.utils.itemClasses.active + 1].getName());
-                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, old + 28), game.utils.largeFont_off);
+                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, top + 28), game.utils.largeFont_off);
                 }
             }
             else if (menuState == "PALETTE")
@@ -845,34 +845,34 @@ namespace EverCrawl
 
                 // A five-row window around the active palette at y 112..168. The active one sits
                 // in the middle row (y 140), and missing neighbours at the ends are skipped.
-                int old = 112;
+                int top = 112;
 
                 if (game.utils.paletteManager.active > 1)
                 {
                     f.setTxt(game.utils.paletteManager.unlockedPalettes[game.utils.paletteManager.active - 2].name);
-                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, old), game.utils.largeFont_off);
+                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, top), game.utils.largeFont_off);
                 }
 
                 if (game.utils.paletteManager.active > 0)
                 {
                     f.setTxt(game.utils.paletteManager.unlockedPalettes[game.utils.paletteManager.active - 1].name);
-                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, old + 14), game.utils.largeFont_off);
+                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, top + 14), game.utils.largeFont_off);
                 }
 
                 f.setTxt(game.utils.paletteManager.unlockedPalettes[game.utils.paletteManager.active].name);
-                f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, old + 28), game.utils.largeFont);
+                f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, top + 28), game.utils.largeFont);
 
                 if (game.utils.paletteManager.active < game.utils.paletteManager.unlockedPalettes.Count - 1)
                 {
                     f.setTxt(game.utils.paletteManager.unlockedPalettes[game.utils.paletteManager.active + 1].name);
-                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, old + 42), game.utils.largeFont_off);
+                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, top + 42), game.utils.largeFont_off);
                 }
 
                 if (game.utils.paletteManager.active < game.utils.paletteManager.unlockedPalettes.Count - 2)
                 {
 
                     f.setTxt(game.utils.paletteManager.unlockedPalettes[game.utils.paletteManager.active + 2].name);
-                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, old + 56), game.utils.largeFont_off);
+                    f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.largeFont).X / 2, top + 56), game.utils.largeFont_off);
                 }
 
             }
