@@ -62,19 +62,19 @@ namespace EverCrawl
 
                 if (exitTile == null && eTile != null)
                 {
-                    Tile ExTile = eTile.getNextTile("E");
-                    if (ExTile != null && ExTile.checkWalkable(true))
+                    Tile farTile = eTile.getNextTile("E");
+                    if (farTile != null && farTile.checkWalkable(true))
                     {
-                        exitTile = ExTile;
+                        exitTile = farTile;
                     }
                 }
 
                 if (exitTile == null && wTile != null)
                 {
-                    Tile ExTile = wTile.getNextTile("W");
-                    if (ExTile != null && ExTile.checkWalkable(true))
+                    Tile farTile = wTile.getNextTile("W");
+                    if (farTile != null && farTile.checkWalkable(true))
                     {
-                        exitTile = ExTile;
+                        exitTile = farTile;
                     }
                 }
 
