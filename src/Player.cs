@@ -1274,8 +1274,8 @@ namespace EverCrawl
             if (life.hasAilment(Life.CONFUSED) && game.utils.rand.Next(0, 2) == 0)
             {
                 //One of three directions
-                string[] ail = { "N", "NW", "NE" };
-                dir = ail[game.utils.rand.Next(0, 3)];
+                string[] directions = { "N", "NW", "NE" };
+                dir = directions[game.utils.rand.Next(0, 3)];
             }
             nextTile = currentTile.getNextTile(dir);
             if (nextTile != null)
