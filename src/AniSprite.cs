@@ -219,10 +219,10 @@ namespace EverCrawl
             }
 
             // The position is rounded to one decimal place.
-            Vector2 screenPos_ = new Vector2((float)System.Math.Round(screenPos.X, 1), (float)System.Math.Round(screenPos.Y, 1));
+            Vector2 roundedPos = new Vector2((float)System.Math.Round(screenPos.X, 1), (float)System.Math.Round(screenPos.Y, 1));
 
             // trans replaces the color's alpha, from 0 to 255.
-            batch.Draw(SpriteSheet, screenPos_, sourcerect, new Microsoft.Xna.Framework.Color(color.R, color.G, color.B, trans), angle, org, 1f, effect, depth);
+            batch.Draw(SpriteSheet, roundedPos, sourcerect, new Microsoft.Xna.Framework.Color(color.R, color.G, color.B, trans), angle, org, 1f, effect, depth);
         }
 
         public void DrawFrameTiles(SpriteBatch batch, Vector2 screenPos, float depth, int width, int height, int horizontalTiles, int VerticalTiles)

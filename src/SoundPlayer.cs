@@ -959,14 +959,14 @@ namespace EverCrawl
                     if (!musicInstances.ContainsKey(ID))
                     {
                         // Throws if ID was not loaded from Content/Music.
-                        var temp = music[ID].CreateInstance();
+                        var instance = music[ID].CreateInstance();
 
-                        temp.IsLooped = true;
-                        temp.Volume = 0.0f;
+                        instance.IsLooped = true;
+                        instance.Volume = 0.0f;
 
-                        temp.Play();
+                        instance.Play();
 
-                        musicInstances.Add(ID, temp);
+                        musicInstances.Add(ID, instance);
                     }
                     else
                     {
