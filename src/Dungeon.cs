@@ -1603,10 +1603,10 @@ namespace EverCrawl
 
         /// <summary>
         /// Repopulates the top three rows and replaces the whole queue with length random rows.
-        /// When moveBosstoEnd is set, the boss is taken off the board and placed on a fresh row
+        /// When moveBossToEnd is set, the boss is taken off the board and placed on a fresh row
         /// queued after them. activeBoss must be set for that branch.
         /// </summary>
-        public void quickBiome(int length, bool moveBosstoEnd)
+        public void quickBiome(int length, bool moveBossToEnd)
         {
             rows[5].createRow(false);
             rows[4].createRow(false);
@@ -1620,7 +1620,7 @@ namespace EverCrawl
                 // level, so that row is used by the next scroll, not this one.
                 queueRow(row, level + i);
             }
-            if (moveBosstoEnd)
+            if (moveBossToEnd)
             {
                 Row newRow = new Row(0, this);
                 newRow.createRow(true);
