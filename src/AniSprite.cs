@@ -343,9 +343,9 @@ namespace EverCrawl
         {
             this.SpriteSheet = SpriteSheet;
         }
-        public void setSameHeight(bool uniHeight)
+        public void setSameHeight(bool sameHeight)
         {
-            sameHeight = uniHeight;
+            this.sameHeight = sameHeight;
         }
         public void setKeepFrameOnRowChange(bool keepFrameOnRowChange)
         {
