@@ -269,7 +269,7 @@ namespace EverCrawl
             speedZ = -(zSteps / 4);
             arc = true;
             int dist = (int)Vector2.Distance(targetPos, pos);
-            speed = (float)dist / (float)steps;
+            speed = (float)dist / steps;
             speed *= 2;
             double valX = targetPos.X - pos.X;
             double valY = targetPos.Y - pos.Y;
