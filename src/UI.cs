@@ -1088,7 +1088,7 @@ namespace EverCrawl
                             // scaled to 152 px. For example, with baseXP 100, requiredXP 200 and
                             // progress 150, the width is 50 / 100 * 152 = 76. This is only drawn
                             // when not maxed, so requiredXP is never the -1 "maxed" value here.
-                            int prog = (int)((float)(game.utils.progressManager.progress - baseXP) / (float)(requiredXP - baseXP) * 152);
+                            int prog = (int)((float)(game.utils.progressManager.progress - baseXP) / (requiredXP - baseXP) * 152);
                             batch.Draw(interfaceSheet, new Rectangle(14, 113, prog, 5), new Rectangle(336, 142, 1, 5), Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.31f);
                             if (progressingstate == 1)
                             {
