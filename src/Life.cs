@@ -345,7 +345,7 @@ namespace EverCrawl
                 hit = true;
             }
             // Confuse
-            else if (ailment == 3)
+            else if (ailment == CONFUSED)
             {
                 if (confuseAilment == 0)
                 {
@@ -385,7 +385,7 @@ namespace EverCrawl
                     return true;
                 }
             }
-            else if(ailment == 3)
+            else if(ailment == CONFUSED)
             {
                 if (confuseAilment > 0)
                 {
@@ -427,7 +427,7 @@ namespace EverCrawl
                 blindAilment = 0;
             }
             // Confuse
-            else if (ailment == 3)
+            else if (ailment == CONFUSED)
             {
                 confuseAilment = 0;
             }

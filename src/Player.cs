@@ -1209,7 +1209,7 @@ namespace EverCrawl
                                 return dead;
                             }
                         }
-                        else if (ailment == 3)
+                        else if (ailment == Life.CONFUSED)
                         {
                             //Confused
                             bool result = life.setAilment(ailment, ailmentCount);
