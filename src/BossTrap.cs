@@ -60,7 +60,7 @@ namespace EverCrawl
             pos = parent.getPos();
             if (!spawned)
             {
-                spr.DrawFrame(batch,pos,0.8f, Game1.tileSize, Game1.tileSize);
+                spr.DrawFrame(batch,pos,0.8f,Game1.tileSize,Game1.tileSize);
             }
             if (triggered && !done)
             {
