@@ -74,9 +74,9 @@ namespace EverCrawl
 
             // In the air it sorts by row depth; at rest it uses a fixed 0.7 layer.
             if (zoffset != 0)
-                spr.DrawFrame(batch, new Vector2(pos.X, pos.Y + zoffset), parent.getRowDepth(), 32, 32, 255, 3);
+                spr.DrawFrame(batch, new Vector2(pos.X, pos.Y + zoffset), parent.getRowDepth(), Game1.tileSize, Game1.tileSize, 255, 3);
             else
-                spr.DrawFrame(batch, pos, 0.7f, 32, 32, 255, 3);
+                spr.DrawFrame(batch, pos, 0.7f, Game1.tileSize, Game1.tileSize, 255, 3);
             batch.Draw(game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 8, pos.Y + 18), game.utils.itemShadow, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.85f);
         }
 

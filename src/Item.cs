@@ -78,8 +78,8 @@ namespace EverCrawl
                 pos=parent.getPos();
                 // While airborne, the sprite takes the tile row's depth so it sorts against other
                 // things in that row. Once landed it uses the fixed floor depth 0.7.
-                if(zoffset!=0)spr.DrawFrame(batch,new Vector2(pos.X,pos.Y+zoffset),parent.getRowDepth(),32,32,255,12);
-                else spr.DrawFrame(batch,pos,0.7f,32,32,255,12);
+                if(zoffset!=0)spr.DrawFrame(batch,new Vector2(pos.X,pos.Y+zoffset),parent.getRowDepth(),Game1.tileSize,Game1.tileSize,255,12);
+                else spr.DrawFrame(batch,pos,0.7f,Game1.tileSize,Game1.tileSize,255,12);
                 // The shadow ignores zoffset, so it stays on the floor under the bouncing sprite,
                 // drawn at depth 0.85.
                 batch.Draw(game.utils.spriteManager.getTexture("GENERIC"),
@@ -93,7 +93,7 @@ namespace EverCrawl
         }
         public void drawHUD(SpriteBatch batch){
             // Every item draws its HUD icon at the same fixed slot, at depth 0.9.
-            spr.DrawFrame(batch,new Vector2(119,1),0.9f,32,32,255,12);
+            spr.DrawFrame(batch,new Vector2(119,1),0.9f,Game1.tileSize,Game1.tileSize,255,12);
         }
         public bool damage(int damage,bool critical,Player pl=null){return false;}
         /// <summary>
@@ -183,7 +183,7 @@ namespace EverCrawl
         /// tile and zoffset.
         /// </summary>
         public void drawAt(SpriteBatch batch,Vector2 pos){
-            spr.DrawFrame(batch,pos,0.7f,32,32,255,12);
+            spr.DrawFrame(batch,pos,0.7f,Game1.tileSize,Game1.tileSize,255,12);
             batch.Draw(game.utils.spriteManager.getTexture("GENERIC"),
                 new Vector2(pos.X+8,pos.Y+18),
                 game.utils.itemShadow,Color.White,0,Vector2.Zero,1,SpriteEffects.None,0.85f);
@@ -254,8 +254,8 @@ namespace EverCrawl
         public void draw(SpriteBatch batch){
             if(!picked){
                 pos=parent.getPos();
-                if(zoffset!=0)spr.DrawFrame(batch,new Vector2(pos.X,pos.Y+zoffset),parent.getRowDepth(),32,32,255,13);
-                else spr.DrawFrame(batch,pos,0.7f,32,32,255,13);
+                if(zoffset!=0)spr.DrawFrame(batch,new Vector2(pos.X,pos.Y+zoffset),parent.getRowDepth(),Game1.tileSize,Game1.tileSize,255,13);
+                else spr.DrawFrame(batch,pos,0.7f,Game1.tileSize,Game1.tileSize,255,13);
                 batch.Draw(game.utils.spriteManager.getTexture("GENERIC"),
                     new Vector2(pos.X+8,pos.Y+18),
                     game.utils.itemShadow,Color.White,0,Vector2.Zero,1,SpriteEffects.None,0.85f);
@@ -264,7 +264,7 @@ namespace EverCrawl
         public void drawHUD(SpriteBatch batch){
             // The feather's HUD icon sits one pixel lower than the other items, at y 2 instead of
             // 1.
-            spr.DrawFrame(batch,new Vector2(119,2),0.9f,32,32,255,13);
+            spr.DrawFrame(batch,new Vector2(119,2),0.9f,Game1.tileSize,Game1.tileSize,255,13);
         }
         public bool damage(int damage,bool critical,Player pl=null){return false;}
         public Vector2 getPos(){
@@ -326,7 +326,7 @@ namespace EverCrawl
             return "p.feather";
         }
         void Buyable.drawAt(SpriteBatch batch,Vector2 pos){
-            spr.DrawFrame(batch,pos,0.7f,32,32,255,13);
+            spr.DrawFrame(batch,pos,0.7f,Game1.tileSize,Game1.tileSize,255,13);
             batch.Draw(game.utils.spriteManager.getTexture("GENERIC"),
                 new Vector2(pos.X+8,pos.Y+18),
                 game.utils.itemShadow,Color.White,0,Vector2.Zero,1,SpriteEffects.None,0.85f);
@@ -389,8 +389,8 @@ namespace EverCrawl
         public void draw(SpriteBatch batch){
             if(!picked){
                 pos=parent.getPos();
-                if(zoffset!=0)spr.DrawFrame(batch,new Vector2(pos.X,pos.Y+zoffset),parent.getRowDepth(),32,32,255,5);
-                else spr.DrawFrame(batch,pos,0.7f,32,32,255,5);
+                if(zoffset!=0)spr.DrawFrame(batch,new Vector2(pos.X,pos.Y+zoffset),parent.getRowDepth(),Game1.tileSize,Game1.tileSize,255,5);
+                else spr.DrawFrame(batch,pos,0.7f,Game1.tileSize,Game1.tileSize,255,5);
                 batch.Draw(game.utils.spriteManager.getTexture("GENERIC"),
                     new Vector2(pos.X+8,pos.Y+18),
                     game.utils.itemShadow,Color.White,0,Vector2.Zero,1,SpriteEffects.None,0.85f);
@@ -400,7 +400,7 @@ namespace EverCrawl
             }
         }
         public void drawHUD(SpriteBatch batch){
-            spr.DrawFrame(batch,new Vector2(119,1),0.9f,32,32,255,5);
+            spr.DrawFrame(batch,new Vector2(119,1),0.9f,Game1.tileSize,Game1.tileSize,255,5);
         }
         public bool damage(int damage,bool critical,Player pl=null){return false;}
         public Vector2 getPos(){
@@ -466,7 +466,7 @@ namespace EverCrawl
             return name;
         }
         public void drawAt(SpriteBatch batch,Vector2 pos){
-            spr.DrawFrame(batch,pos,0.7f,32,32,255,5);
+            spr.DrawFrame(batch,pos,0.7f,Game1.tileSize,Game1.tileSize,255,5);
             batch.Draw(game.utils.spriteManager.getTexture("GENERIC"),new Vector2(pos.X+8,pos.Y+18),
                 game.utils.itemShadow,Color.White,0,Vector2.Zero,1,SpriteEffects.None,0.85f);
         }
@@ -526,15 +526,15 @@ namespace EverCrawl
         public void draw(SpriteBatch batch){
             if(!picked){
                 pos=parent.getPos();
-                if(zoffset!=0)spr.DrawFrame(batch,new Vector2(pos.X,pos.Y+zoffset),parent.getRowDepth(),32,32,255,7);
-                else spr.DrawFrame(batch,pos,0.7f,32,32,255,7);
+                if(zoffset!=0)spr.DrawFrame(batch,new Vector2(pos.X,pos.Y+zoffset),parent.getRowDepth(),Game1.tileSize,Game1.tileSize,255,7);
+                else spr.DrawFrame(batch,pos,0.7f,Game1.tileSize,Game1.tileSize,255,7);
                 batch.Draw(game.utils.spriteManager.getTexture("GENERIC"),
                     new Vector2(pos.X+8,pos.Y+18),
                     game.utils.itemShadow,Color.White,0,Vector2.Zero,1,SpriteEffects.None,0.85f);
             }
         }
         public void drawHUD(SpriteBatch batch){
-            spr.DrawFrame(batch,new Vector2(119,1),0.9f,32,32,255,7);
+            spr.DrawFrame(batch,new Vector2(119,1),0.9f,Game1.tileSize,Game1.tileSize,255,7);
         }
         public bool damage(int damage,bool critical,Player pl=null){return false;}
         public Vector2 getPos(){
@@ -629,15 +629,15 @@ namespace EverCrawl
         public void draw(SpriteBatch batch){
             if(!picked){
                 pos=parent.getPos();
-                if(zoffset!=0)spr.DrawFrame(batch,new Vector2(pos.X,pos.Y+zoffset),parent.getRowDepth(),32,32,255,15);
-                else spr.DrawFrame(batch,pos,0.7f,32,32,255,15);
+                if(zoffset!=0)spr.DrawFrame(batch,new Vector2(pos.X,pos.Y+zoffset),parent.getRowDepth(),Game1.tileSize,Game1.tileSize,255,15);
+                else spr.DrawFrame(batch,pos,0.7f,Game1.tileSize,Game1.tileSize,255,15);
                 batch.Draw(game.utils.spriteManager.getTexture("GENERIC"),
                     new Vector2(pos.X+8,pos.Y+18),
                     game.utils.itemShadow,Color.White,0,Vector2.Zero,1,SpriteEffects.None,0.85f);
             }
         }
         public void drawHUD(SpriteBatch batch){
-            spr.DrawFrame(batch,new Vector2(119,1),0.9f,32,32,255,15);
+            spr.DrawFrame(batch,new Vector2(119,1),0.9f,Game1.tileSize,Game1.tileSize,255,15);
         }
         public bool damage(int damage,bool critical,Player pl=null){return false;}
         public Vector2 getPos(){
@@ -688,7 +688,7 @@ namespace EverCrawl
             return name;
         }
         public void drawAt(SpriteBatch batch,Vector2 pos){
-            spr.DrawFrame(batch,pos,0.7f,32,32,255,15);
+            spr.DrawFrame(batch,pos,0.7f,Game1.tileSize,Game1.tileSize,255,15);
             batch.Draw(game.utils.spriteManager.getTexture("GENERIC"),
                 new Vector2(pos.X+8,pos.Y+18),
                 game.utils.itemShadow,Color.White,0,Vector2.Zero,1,SpriteEffects.None,0.85f);
@@ -760,8 +760,8 @@ namespace EverCrawl
         public void draw(SpriteBatch batch){
             if(!picked){
                 pos=parent.getPos();
-                if(zoffset!=0)spr.DrawFrame(batch,new Vector2(pos.X,pos.Y+zoffset),parent.getRowDepth(),32,32,255,4);
-                else spr.DrawFrame(batch,pos,0.7f,32,32,255,4);
+                if(zoffset!=0)spr.DrawFrame(batch,new Vector2(pos.X,pos.Y+zoffset),parent.getRowDepth(),Game1.tileSize,Game1.tileSize,255,4);
+                else spr.DrawFrame(batch,pos,0.7f,Game1.tileSize,Game1.tileSize,255,4);
                 batch.Draw(game.utils.spriteManager.getTexture("GENERIC"),
                     new Vector2(pos.X+8,pos.Y+18),
                     game.utils.itemShadow,Color.White,0,Vector2.Zero,1,SpriteEffects.None,0.85f);
@@ -771,7 +771,7 @@ namespace EverCrawl
             }
         }
         public void drawHUD(SpriteBatch batch){
-            spr.DrawFrame(batch,new Vector2(119,1),0.9f,32,32,255,4);
+            spr.DrawFrame(batch,new Vector2(119,1),0.9f,Game1.tileSize,Game1.tileSize,255,4);
         }
         public bool damage(int damage,bool critical,Player pl=null){return false;}
         public Vector2 getPos(){
@@ -818,7 +818,7 @@ namespace EverCrawl
             return name;
         }
         public void drawAt(SpriteBatch batch,Vector2 pos){
-            spr.DrawFrame(batch,pos,0.7f,32,32,255,4);
+            spr.DrawFrame(batch,pos,0.7f,Game1.tileSize,Game1.tileSize,255,4);
             batch.Draw(game.utils.spriteManager.getTexture("GENERIC"),
                 new Vector2(pos.X+8,pos.Y+18),
                 game.utils.itemShadow,Color.White,0,Vector2.Zero,1,SpriteEffects.None,0.85f);

@@ -103,7 +103,7 @@ namespace EverCrawl
             ItemClass i = classes[active];
             if (!i.locked)
             {
-                spr.DrawFrame(batch, drawPos, 0.4f, 32, 32, 255, i.sprite);
+                spr.DrawFrame(batch, drawPos, 0.4f, Game1.tileSize, Game1.tileSize, 255, i.sprite);
                 f.setTxt(i.description);
                 // Centres the description on x = 90 by moving it left by half its measured width.
                 f.Draw(batch, new Vector2(90 - f.getTxtMeasure(game.utils.standardFont).X / 2, 132), game.utils.standardFont, 0.9f);
@@ -147,7 +147,7 @@ namespace EverCrawl
             }
             else
             {
-                sprLocked.DrawFrame(batch, drawPos, 0.4f, 32, 32, 255, i.sprite);
+                sprLocked.DrawFrame(batch, drawPos, 0.4f, Game1.tileSize, Game1.tileSize, 255, i.sprite);
             }
         }
 

@@ -103,11 +103,11 @@ namespace EverCrawl
                 {
                     // While in the air, the item sorts by the tile's row depth; once at rest it
                     // uses a fixed 0.7.
-                    this.spr.DrawFrame(batch, new Vector2(this.pos.X, this.pos.Y + this.zoffset), this.parent.getRowDepth(), 32, 32, 255, 11);
+                    this.spr.DrawFrame(batch, new Vector2(this.pos.X, this.pos.Y + this.zoffset), this.parent.getRowDepth(), Game1.tileSize, Game1.tileSize, 255, 11);
                 }
                 else
                 {
-                    this.spr.DrawFrame(batch, this.pos, 0.7f, 32, 32, 255, 11);
+                    this.spr.DrawFrame(batch, this.pos, 0.7f, Game1.tileSize, Game1.tileSize, 255, 11);
                    
                 }
                 batch.Draw(this.game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 8, pos.Y + 18), this.game.utils.itemShadow, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.85f);
@@ -120,7 +120,7 @@ namespace EverCrawl
 
         public void drawHUD(SpriteBatch batch)
         {
-            this.spr.DrawFrame(batch, new Vector2(119, 2), 0.9f, 32, 32, 255, 11);
+            this.spr.DrawFrame(batch, new Vector2(119, 2), 0.9f, Game1.tileSize, Game1.tileSize, 255, 11);
         }
         
 
@@ -233,7 +233,7 @@ namespace EverCrawl
         }
         public void drawAt(SpriteBatch batch, Vector2 pos)
         {
-            this.spr.DrawFrame(batch, pos, 0.7f, 32, 32, 255, 11);
+            this.spr.DrawFrame(batch, pos, 0.7f, Game1.tileSize, Game1.tileSize, 255, 11);
 
             //draw shadow
             batch.Draw(this.game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 8, pos.Y + 18), this.game.utils.itemShadow, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.85f);
@@ -362,11 +362,11 @@ namespace EverCrawl
                 this.pos = this.parent.getPos();
                 if (this.zoffset != 0f)
                 {
-                    this.spr.DrawFrame(batch, new Vector2(this.pos.X, this.pos.Y + this.zoffset), this.parent.getRowDepth(), 32, 32, 255, 10);
+                    this.spr.DrawFrame(batch, new Vector2(this.pos.X, this.pos.Y + this.zoffset), this.parent.getRowDepth(), Game1.tileSize, Game1.tileSize, 255, 10);
                 }
                 else
                 {
-                    this.spr.DrawFrame(batch, this.pos, 0.7f, 32, 32, 255, 10);
+                    this.spr.DrawFrame(batch, this.pos, 0.7f, Game1.tileSize, Game1.tileSize, 255, 10);
                 }
                 batch.Draw(this.game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 8, pos.Y + 18), this.game.utils.itemShadow, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.85f);
                 if (this.super)
@@ -377,7 +377,7 @@ namespace EverCrawl
         }
         public void drawHUD(SpriteBatch batch)
         {
-            this.spr.DrawFrame(batch, new Vector2(119, 2), 0.9f, 32, 32, 255, 10);
+            this.spr.DrawFrame(batch, new Vector2(119, 2), 0.9f, Game1.tileSize, Game1.tileSize, 255, 10);
         }
         public bool damage(int damage, bool critical, Player pl = null)
         {
@@ -477,7 +477,7 @@ namespace EverCrawl
         }
         public void drawAt(SpriteBatch batch, Vector2 pos)
         {
-            this.spr.DrawFrame(batch, pos, 0.7f, 32, 32, 255, 10);
+            this.spr.DrawFrame(batch, pos, 0.7f, Game1.tileSize, Game1.tileSize, 255, 10);
 
             //draw shadow
             batch.Draw(this.game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 8, pos.Y + 18), this.game.utils.itemShadow, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.85f);
@@ -598,11 +598,11 @@ namespace EverCrawl
                 this.pos = this.parent.getPos();
                 if (this.zoffset != 0f)
                 {
-                    this.spr.DrawFrame(batch, new Vector2(this.pos.X, this.pos.Y + this.zoffset), this.parent.getRowDepth(), 32, 32, 255, 9);
+                    this.spr.DrawFrame(batch, new Vector2(this.pos.X, this.pos.Y + this.zoffset), this.parent.getRowDepth(), Game1.tileSize, Game1.tileSize, 255, 9);
                 }
                 else
                 {
-                    this.spr.DrawFrame(batch, this.pos, 0.7f, 32, 32, 255, 9);
+                    this.spr.DrawFrame(batch, this.pos, 0.7f, Game1.tileSize, Game1.tileSize, 255, 9);
                 }
                 batch.Draw(this.game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 8, pos.Y + 18), this.game.utils.itemShadow, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.85f);
                 if (this.super)
@@ -613,7 +613,7 @@ namespace EverCrawl
         }
         public void drawHUD(SpriteBatch batch)
         {
-            this.spr.DrawFrame(batch, new Vector2(119, 2), 0.9f, 32, 32, 255, 9);
+            this.spr.DrawFrame(batch, new Vector2(119, 2), 0.9f, Game1.tileSize, Game1.tileSize, 255, 9);
         }
         public bool damage(int damage, bool critical, Player pl = null)
         {
@@ -713,7 +713,7 @@ namespace EverCrawl
         }
         public void drawAt(SpriteBatch batch, Vector2 pos)
         {
-            this.spr.DrawFrame(batch, pos, 0.7f, 32, 32, 255, 9);
+            this.spr.DrawFrame(batch, pos, 0.7f, Game1.tileSize, Game1.tileSize, 255, 9);
 
             //draw shadow
             batch.Draw(this.game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 8, pos.Y + 18), this.game.utils.itemShadow, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.85f);

@@ -82,9 +82,9 @@ namespace EverCrawl
             pos = parent.getPos();
 
             if (zoffset != 0)
-                spr.DrawFrame(batch, new Vector2(pos.X, pos.Y + zoffset), parent.getRowDepth(), 32, 32, 255, 8);
+                spr.DrawFrame(batch, new Vector2(pos.X, pos.Y + zoffset), parent.getRowDepth(), Game1.tileSize, Game1.tileSize, 255, 8);
             else
-                spr.DrawFrame(batch, pos, 0.7f, 32, 32, 255, 8);
+                spr.DrawFrame(batch, pos, 0.7f, Game1.tileSize, Game1.tileSize, 255, 8);
             batch.Draw(game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 8, pos.Y + 18), game.utils.itemShadow, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.85f);
         }
 
@@ -147,7 +147,7 @@ namespace EverCrawl
         /// </summary>
         public void drawAt(SpriteBatch batch, Vector2 pos)
         {
-            spr.DrawFrame(batch, pos, 0.7f, 32, 32, 255, 8);
+            spr.DrawFrame(batch, pos, 0.7f, Game1.tileSize, Game1.tileSize, 255, 8);
             batch.Draw(game.utils.spriteManager.getTexture("GENERIC"), new Vector2(pos.X + 8, pos.Y + 18), game.utils.itemShadow, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.85f);
         }
     }
