@@ -96,9 +96,9 @@ namespace EverCrawl
                 }
                 else { loopDelayCountDown--; }
 
-                // cycleAdvances counts advances in the current cycle. When it reaches framecount, one full
-                // cycle is done: done is set for this call only, loopCount grows and the delay
-                // starts.
+                // cycleAdvances counts advances in the current cycle. When it reaches framecount,
+                // one full cycle is done: done is set for this call only, loopCount grows and the
+                // delay starts.
                 if (cycleAdvances == framecount)
                 {
                     done = true;
@@ -367,7 +367,7 @@ namespace EverCrawl
         }
         public void Dispose()
         {
-            // Ändern Sie diesen Code nicht. Fügen Sie weiter oben Bereinigungscode in Dispose(bool disposing) ein.
+            // Do not change this code. Put cleanup code in Dispose(bool disposing) above.
             Dispose(true);
         }
         #endregion
